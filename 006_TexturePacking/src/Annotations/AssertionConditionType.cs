@@ -1,0 +1,13 @@
+namespace TexturePacking.Annotations
+{
+	/// <summary>
+	/// Explicit numbers keep the values stable if members are reordered.
+	/// </summary>
+	public enum AssertionConditionType
+	{
+		IS_TRUE = 0,
+		IS_FALSE = 1,
+		IS_NULL = 2,
+		IS_NOT_NULL = 3
+	}
+}

@@ -1,0 +1,12 @@
+namespace VRage.Game
+{
+    /// <summary>
+    /// Default is 0, so a zero-initialised style field falls back to it.
+    /// </summary>
+    public enum MyGuiControlCheckboxStyleEnum
+    {
+        Default,
+        Debug,
+        Muted
+    }
+}

@@ -1,0 +1,15 @@
+namespace VRage.Game
+{
+    /// <summary>
+    /// Default is 0, so a zero-initialised style field falls back to it.
+    /// </summary>
+    public enum MyGuiControlListboxStyleEnum
+    {
+        Default,
+        ContextMenu,
+        Blueprints,
+        ToolsBlocks,
+        Terminal,
+        IngameScipts
+    }
+}

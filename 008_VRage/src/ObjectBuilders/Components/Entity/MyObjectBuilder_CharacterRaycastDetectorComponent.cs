@@ -1,0 +1,16 @@
+using ProtoBuf;
+using System.Xml.Serialization;
+using VRage.Game;
+using VRage.Game.ObjectBuilders.ComponentSystem;
+
+namespace VRage.ObjectBuilders.Components.Entity
+{
+    /// <summary>
+    /// Saved state for the raycast character detector. It has no fields of its own.
+    /// </summary>
+    [MyObjectBuilderDefinition]
+    [XmlSerializerAssembly("VRage.Game.XmlSerializers")]
+    public class MyObjectBuilder_CharacterRaycastDetectorComponent : MyObjectBuilder_CharacterDetectorComponent
+    {     
+    }
+}

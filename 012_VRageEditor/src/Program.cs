@@ -3,12 +3,8 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using VRage;
-using VRage.FileSystem;
 using VRage.Game;
-using VRage.Library;
-using VRage.Plugins;
 using VRage.Utils;
-using VRageEditor.Managers.EditorDialog;
 using VRageEditor.Managers.Logger;
 using VRageMath;
 
@@ -66,11 +62,11 @@ namespace VRageEditor
                 }
             }
 
-            var tempPath = ExePath + '\\' + assemblyName + ".dll";
+            var tempPath = Path.Combine(ExePath, assemblyName + ".dll");
             if (File.Exists(tempPath))
                 return Assembly.LoadFile(tempPath);
 
-            tempPath = ExePath + '\\' + assemblyName + ".exe";
+            tempPath = Path.Combine(ExePath, assemblyName + ".exe");
             if (File.Exists(tempPath))
                 return Assembly.LoadFile(tempPath);
 

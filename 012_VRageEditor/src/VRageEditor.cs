@@ -268,8 +268,8 @@ namespace VRageEditor
             // Plugins and EditorContent are resolved relative to the calling assembly's folder,
             // not the working directory.
             m_binPath = Path.GetDirectoryName(Assembly.GetCallingAssembly().Location);
-            m_pluginsPath = Path.Combine(m_binPath, "..\\Plugins");
-            m_editorContentPath = Path.Combine(m_binPath, "..\\EditorContent");
+            m_pluginsPath = Path.Combine(m_binPath, "..", "Plugins");
+            m_editorContentPath = Path.Combine(m_binPath, "..", "EditorContent");
         }
 
         readonly FastResourceLock m_editorTickLock = new FastResourceLock();
@@ -531,7 +531,7 @@ namespace VRageEditor
                             instance.Init(this);
 
                             // Create windows (if any)
-                            instance.CreateWindows(radDock1, radRibbonBar1, ref pluginInfo.Windows, ref pluginInfo.RibbonTabs);
+                            instance.CreateWindows(radDock1, radRibbonBar1, out pluginInfo.Windows, out pluginInfo.RibbonTabs);
                             // Assign plugin instance to windows' tags and disable closing
                             foreach (var window in pluginInfo.Windows)
                             {
@@ -1061,11 +1061,11 @@ namespace VRageEditor
                 {
                     var assemblyName = (new AssemblyName(args.Name)).Name;
 
-                    var path = System.IO.Path.GetDirectoryName(plugin.FilePath) + "\\" + assemblyName + ".dll";
+                    var path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(plugin.FilePath), assemblyName + ".dll");
                     if (File.Exists(path))
                         return Assembly.LoadFile(path);
 
-                    path = System.IO.Path.GetDirectoryName(plugin.FilePath) + "\\" + assemblyName + ".exe";
+                    path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(plugin.FilePath), assemblyName + ".exe");
                     if (File.Exists(path))
                         return Assembly.LoadFile(path);
 

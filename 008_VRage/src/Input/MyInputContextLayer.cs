@@ -1,5 +1,3 @@
-using VRage.Definitions.Input;
-using VRage.Game.Input;
 using VRage.Utils;
 
 namespace VRage.Input

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
 using System.Xml.Serialization;
 using ProtoBuf;
-using RestSharp;
 using VRage;
-using VRage.Library.Utils;
 using VRage.ObjectBuilders;
 using VRageMath;
 

@@ -2,9 +2,14 @@ namespace VRageEditor.Managers.Logger
 {
     public enum LogSeverity
     {
-        Information,
+        Info,
         Warning,
-        Error
+        Error,
+        Debug,
+        Critical,
+        Warn = Warning,
+        INFO = Info,
+        ERROR = Error
     }
 
     public interface ILogManager
@@ -12,7 +17,7 @@ namespace VRageEditor.Managers.Logger
         /// <summary>
         /// The severity sets how the entry is classed, as information, warning or error.
         /// </summary>
-        void AddLog(string message, LogSeverity logSeverity);
+        void AddLog(string message, LogSeverity logSeverity = LogSeverity.Info);
         void AddLog(string[] messages, LogSeverity logSeverity);
     }
 }

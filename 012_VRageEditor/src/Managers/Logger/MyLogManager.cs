@@ -29,7 +29,9 @@ namespace VRageEditor.Managers.Logger
         {
             {LogSeverity.Warning, Color.Orange},
             {LogSeverity.Error, Color.Red},
-            {LogSeverity.Info, Color.Black}
+            {LogSeverity.Info, Color.Black},
+            {LogSeverity.Debug, Color.Gray},
+            {LogSeverity.Critical, Color.DarkRed}
         };
 
         public MyLogManager(RadListView logListView)
@@ -48,12 +50,14 @@ namespace VRageEditor.Managers.Logger
                 switch (severity)
                 {
                     case LogSeverity.Info:
+                    case LogSeverity.Debug:
                         MyLog.Default.WriteLine(message);
                         break;
                     case LogSeverity.Warning:
                         MyLog.Default.Warning(message);
                         break;
                     case LogSeverity.Error:
+                    case LogSeverity.Critical:
                         MyLog.Default.Error(message);
                         break;
                 }

@@ -1,10 +1,8 @@
-using VRage.Library.Algorithms;
 using VRage.Utils;
 using System;
 using System.Collections.Generic;
 using VRage;
 using VRageMath;
-using VRageRender;
 
 namespace VRage.Components.Entity.CubeGrid
 {

@@ -1,6 +1,5 @@
 using ProtoBuf;
 using VRage;
-using VRage.Library;
 using VRage.ObjectBuilders;
 using VRage.Serialization;
 using System.Xml.Serialization;

@@ -1,7 +1,6 @@
 using System.Xml.Serialization;
 using ProtoBuf;
 using VRage;
-using VRage.Library;
 using VRage.ObjectBuilders;
 using VRage.Serialization;
 

@@ -2,10 +2,8 @@ using ProtoBuf;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using VRage;
-using VRage.Library;
 using VRage.ObjectBuilders;
 using VRage.Serialization;
-using VRage.Collections;
 using VRage.ObjectBuilder.Merging;
 
 namespace VRage.Game.ObjectBuilders.Definitions

@@ -1,5 +1,4 @@
 using VRage;
-using VRage.Library;
 using VRage.ObjectBuilders;
 using VRage.ObjectBuilders.Definitions.Inventory;
 using VRage.Serialization;

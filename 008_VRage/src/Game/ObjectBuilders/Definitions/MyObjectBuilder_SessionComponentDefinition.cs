@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using ProtoBuf;
 using VRage;
-using VRage.Library;
 using VRage.ObjectBuilders;
 using VRage.Serialization;
 

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using VRage.Game;
 using VRage.Game.ObjectBuilders.ComponentSystem;
 using VRage.ObjectBuilders.Components.AI;
-using VRage.Scene;
 
 namespace VRage.ObjectBuilders.Components.Character
 {

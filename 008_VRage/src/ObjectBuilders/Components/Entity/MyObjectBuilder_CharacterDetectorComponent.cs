@@ -2,7 +2,6 @@ using ProtoBuf;
 using System.Xml.Serialization;
 using VRage.Game;
 using VRage.Game.ObjectBuilders.ComponentSystem;
-using VRage.Scene;
 
 namespace VRage.ObjectBuilders.Components.Entity
 {

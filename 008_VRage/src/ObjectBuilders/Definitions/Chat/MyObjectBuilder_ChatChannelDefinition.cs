@@ -1,7 +1,5 @@
 using System.Xml.Serialization;
-using ObjectBuilders.Definitions.GUI;
 using VRage.Game.ObjectBuilders.Definitions;
-using VRage.Sync;
 
 namespace VRage.ObjectBuilders.Definitions.Chat
 {

@@ -4,7 +4,6 @@ using VRage;
 using VRage.Game;
 using VRage.Game.ObjectBuilders;
 using VRage.Game.ObjectBuilders.Definitions;
-using VRage.GameServices;
 using VRage.ObjectBuilder;
 using VRage.ObjectBuilders;
 

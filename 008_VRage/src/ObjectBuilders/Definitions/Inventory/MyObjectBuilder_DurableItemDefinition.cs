@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Xml.Serialization;
 using ProtoBuf;
 using VRage.ObjectBuilders.Definitions.Inventory;
-using VRage.ObjectBuilders.Definitions.ItemModifiers;
 
 namespace VRage.ObjectBuilders.Definitions.Inventory
 {

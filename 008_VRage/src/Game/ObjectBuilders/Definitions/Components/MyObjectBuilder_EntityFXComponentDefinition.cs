@@ -1,7 +1,6 @@
 using ProtoBuf;
 using System.Xml.Serialization;
 using VRage.Game;
-using VRage.Library;
 using VRage.ObjectBuilder.Merging;
 using VRage.ObjectBuilders;
 using VRage.Serialization;

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using ObjectBuilders.Definitions.GUI;
 using VRage.Game;
 
 namespace VRage.ObjectBuilders.Definitions.SessionComponents.Hud

@@ -1,7 +1,6 @@
 using ProtoBuf;
 using System.Collections.Generic;
 using VRage;
-using VRage.Library;
 using VRage.ObjectBuilders;
 using VRage.Serialization;
 using System.Xml.Serialization;

@@ -38,7 +38,7 @@ namespace VRage.Tests.VRage
                 Assert.True(MyObjectBuilderSerializer.DeserializeXML(path, out MyObjectBuilder_Definitions loaded));
 
                 var mining = Assert.IsType<MyObjectBuilder_VoxelMiningDefinition>(loaded.Definitions.Single());
-                Assert.Equal("VoxelMiningDefinition", mining.Id.TypeId.ToString());
+                Assert.Equal("MyObjectBuilder_VoxelMiningDefinition", mining.Id.TypeId.ToString());
                 Assert.Equal("Drill", mining.Id.SubtypeName);
                 var entry = mining.Entries.Single();
                 Assert.Equal(32, entry.Volume);

@@ -6,7 +6,7 @@ using VRage.ObjectBuilders;
 namespace VRage.ObjectBuilder
 {
     /// <summary>
-    /// The type of an object builder; its name is the class name without the "MyObjectBuilder_" prefix.
+    /// The type of an object builder, named by its class name; Parse also takes the name without the "MyObjectBuilder_" prefix.
     /// </summary>
     public struct MyObjectBuilderType : IEquatable<MyObjectBuilderType>
     {
@@ -64,10 +64,7 @@ namespace VRage.ObjectBuilder
 
         public override string ToString()
         {
-            if (m_type == null)
-                return null;
-            var name = m_type.Name;
-            return name.StartsWith(LEGACY_TYPE_PREFIX) ? name.Substring(LEGACY_TYPE_PREFIX.Length) : name;
+            return m_type == null ? null : m_type.Name;
         }
 
         public static MyObjectBuilderType Parse(string value)
@@ -104,7 +101,7 @@ namespace VRage.ObjectBuilder
                     return;
                 foreach (var type in MyObjectBuilderSerializer.GetLoadableTypes(assembly))
                     if (typeof(MyObjectBuilder_Base).IsAssignableFrom(type) && !type.IsAbstract)
-                        m_typesByName[new MyObjectBuilderType(type).ToString()] = type;
+                        m_typesByName[type.Name.StartsWith(LEGACY_TYPE_PREFIX) ? type.Name.Substring(LEGACY_TYPE_PREFIX.Length) : type.Name] = type;
             }
         }
 

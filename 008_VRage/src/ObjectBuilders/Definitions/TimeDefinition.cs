@@ -47,13 +47,12 @@ namespace VRage.ObjectBuilders.Definitions
 
         public static implicit operator TimeSpan(TimeDefinition time)
         {
-            // Each float product is cut to whole ticks before the sum, and negative components
-            // subtract.
-            long dayTicks = (long)(time.Days * TimeSpan.TicksPerDay);
-            long hourTicks = (long)(time.Hours * TimeSpan.TicksPerHour);
-            long minuteTicks = (long)(time.Minutes * TimeSpan.TicksPerMinute);
-            long secondTicks = (long)(time.Seconds * TimeSpan.TicksPerSecond);
-            long millisecondTicks = (long)(time.Milliseconds * TimeSpan.TicksPerMillisecond);
+            // Each product is cut to whole ticks before the sum, and negative components subtract.
+            long dayTicks = (long)((double)time.Days * TimeSpan.TicksPerDay);
+            long hourTicks = (long)((double)time.Hours * TimeSpan.TicksPerHour);
+            long minuteTicks = (long)((double)time.Minutes * TimeSpan.TicksPerMinute);
+            long secondTicks = (long)((double)time.Seconds * TimeSpan.TicksPerSecond);
+            long millisecondTicks = (long)((double)time.Milliseconds * TimeSpan.TicksPerMillisecond);
             return new TimeSpan(dayTicks + hourTicks + minuteTicks + secondTicks + millisecondTicks);
         }
 

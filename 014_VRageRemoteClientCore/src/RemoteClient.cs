@@ -83,7 +83,7 @@ namespace VRage.RemoteClient.Core
 				m_isConnecting = false;
 				// A missing or non-"Pong" body counts as failure just like a network error, since
 				// RestSharp leaves Data null when the call or parsing fails.
-				if (response.Data != null && response.Data.Data.Result == m_pingResponse)
+				if (response.Data?.Data?.Result == m_pingResponse)
 				{
 					m_isConnected = true;
 					if (Connected != null)
@@ -104,7 +104,7 @@ namespace VRage.RemoteClient.Core
 			}
 			else
 			{
-				if (response.Data == null || response.Data.Data.Result != m_pingResponse)
+				if (response.Data?.Data?.Result != m_pingResponse)
 				{
 					m_isConnected = false;
 					m_client = null;

@@ -76,12 +76,11 @@ namespace VRage.RemoteClient.Core
         }
 
         /// <summary>
-        /// Writes and returns defaults only when the folder itself is missing; if the folder exists
-        /// but the file does not, opening it throws FileNotFoundException.
+        /// Writes and returns defaults when the folder or the file is missing.
         /// </summary>
         public static RemoteClientConfiguration Load()
         {
-            if (CreateConfigurationDirectory())
+            if (CreateConfigurationDirectory() || !File.Exists(GetConfigurationFilePath()))
             {
                 var cfg = CreateDefault();
                 cfg.Save();

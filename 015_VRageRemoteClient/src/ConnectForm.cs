@@ -8,7 +8,8 @@ using VRage.RemoteClient.Properties;
 namespace VRage.RemoteClient
 {
     using System.Text.RegularExpressions;
-    using VRage.RemoteClient.Core.RemoteClientConfiguration;
+    using VRage.RemoteClient.Core;
+    using static VRage.RemoteClient.Core.RemoteClientConfiguration;
 
     public class ConnectForm : RadForm
     {

@@ -8,7 +8,7 @@ using VRage.ObjectBuilders;
 using VRage.ObjectBuilders.Definitions;
 using Xunit;
 
-namespace VRage.Tests.VRage
+namespace VRage.Tests.Engine
 {
     public class ObjectBuilderSerializerTests
     {

@@ -3,7 +3,7 @@ using VRage.Components.Entity.CubeGrid;
 using VRageMath;
 using Xunit;
 
-namespace VRage.Tests.VRage
+namespace VRage.Tests.Engine
 {
     public class MyGridGeometryTests
     {

@@ -5,7 +5,7 @@ using VRage.ObjectBuilders.Definitions.Grid;
 using VRage.ObjectBuilders.Definitions.Inventory;
 using Xunit;
 
-namespace VRage.Tests.VRage
+namespace VRage.Tests.Engine
 {
     public class DefinitionValueTests
     {

@@ -2,9 +2,9 @@
 # Installs what is missing (run as root), builds everything and runs the tests under Mono and Xvfb.
 set -e
 cd "$(dirname "$0")"
-if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null || ! dpkg -s libgtk-3-0 >/dev/null 2>&1; then
     apt-get update -qq
-    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb >/dev/null
+    DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb libgtk-3-0 >/dev/null
 fi
 dotnet build VRageTools.sln -nologo -v q
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')

@@ -461,9 +461,9 @@ namespace TexturePacking.Entities
             {
                 case Status.ChannelPacking:
                     // Must build the same path the Execute methods pass to SaveImage.
-                    return File.Exists(MySettingsProvider.Instance.Active.TempFolderPath + "\\" + this.preOutputFile);
+                    return File.Exists(Path.Combine(MySettingsProvider.Instance.Active.TempFolderPath, this.preOutputFile));
                 case Status.Compressing:
-                    return File.Exists(this.outputPath + "\\" + this.OutputFile);
+                    return File.Exists(Path.Combine(this.outputPath, this.OutputFile));
                 default:
                     return true;
             }
@@ -577,7 +577,7 @@ namespace TexturePacking.Entities
                 int[] mixChannels = new int[] { 0, 0, 1, 1, 2, 2, 3, 3 };
                 Cv2.MixChannels(inputs, outputs, mixChannels);
 
-                output.SaveImage(MySettingsProvider.Instance.Active.TempFolderPath + "\\" + this.preOutputFile);
+                output.SaveImage(Path.Combine(MySettingsProvider.Instance.Active.TempFolderPath, this.preOutputFile));
             }
             catch (Exception e)
             {
@@ -758,7 +758,7 @@ namespace TexturePacking.Entities
 
                 Cv2.MixChannels(inputs, outputs, mixChannels);
 
-                output.SaveImage(MySettingsProvider.Instance.Active.TempFolderPath + "\\" + this.preOutputFile);
+                output.SaveImage(Path.Combine(MySettingsProvider.Instance.Active.TempFolderPath, this.preOutputFile));
             }
             catch (Exception e)
             {
@@ -796,7 +796,7 @@ namespace TexturePacking.Entities
             {
                 // A missing or unreadable file gives an empty Mat here and fails later inside the
                 // try.
-                Mat output = new Mat(grayscale, ImreadModes.GrayScale);
+                Mat output = new Mat(grayscale, ImreadModes.Grayscale);
 
                 if (streamConfig.PremultipliedAlpha)
                 {
@@ -837,7 +837,7 @@ namespace TexturePacking.Entities
                 // Convert the stream to output color-space.
                 ConvertToOutputSpace(streamConfig, output);
 
-                output.SaveImage(MySettingsProvider.Instance.Active.TempFolderPath + "\\" + this.preOutputFile);
+                output.SaveImage(Path.Combine(MySettingsProvider.Instance.Active.TempFolderPath, this.preOutputFile));
             }
             catch (Exception e)
             {
@@ -917,7 +917,7 @@ namespace TexturePacking.Entities
                 command.Append(" -m 1");
             }
             command.Append(" -f " + textureConfiguration.CompressInternalFormat);
-            if (filteringMethod != ImageFilteringMethod.None)
+            if (filteringMethod != ImageFilteringMethod.DEFAULT)
             {
                 // Passes the enum name as the -if value.
                 command.Append(" -if ").Append(filteringMethod);
@@ -929,7 +929,7 @@ namespace TexturePacking.Entities
             command.Append(" -timing");
             command.Append(" -o " + this.GetQuotedString(this.outputPath));
             command.Append(" -y");
-            command.Append(" " + this.GetQuotedString(MySettingsProvider.Instance.Active.TempFolderPath + "\\" + this.preOutputFile));
+            command.Append(" " + this.GetQuotedString(Path.Combine(MySettingsProvider.Instance.Active.TempFolderPath, this.preOutputFile)));
 
             // Resolved against workingDirectory, the tools path from the settings.
             var fileName = @"Tools\texconv.exe";

@@ -169,7 +169,7 @@ namespace TexturePacking.Entities
                     }
 
                     if (Textures.Count(t => t == null) > 0)
-						MessageBox.Show("One or more <output_texture> have errors.", "Error");
+						ShowMessageBox("Error", "One or more <output_texture> have errors.");
 
                     // Load settings in order
                     var el_resizeInterpolation = settings.SelectSingleNode("resizeInterpolation");
@@ -278,6 +278,11 @@ namespace TexturePacking.Entities
                 // are lost.
                 LoadConfigFile();
             }
+        }
+
+        void ShowMessageBox(string caption, string text)
+        {
+            System.Windows.MessageBox.Show(text, caption);
         }
 
         void ExitWithMessageBox(string caption, string text)

@@ -935,6 +935,7 @@ namespace VRageEditor
                 }
                 else
                 {
+                    this.StartPosition = FormStartPosition.Manual;
                     this.Size = m_editorLayoutSettings.FormSize;
                     this.Location = m_editorLayoutSettings.FormLocation;
                 }

@@ -195,14 +195,14 @@ namespace Telerik.WinControls.UI.Docking
 
         void Tidy() { m_tools.Visible = m_splitter.Visible = m_tools.m_tabs.TabCount > 0; }
 
-        void Activate(DockWindow window)
+        void Activate(DockWindow window, bool focus = true)
         {
             window = window ?? MainDocumentContainer?.m_tabs.SelectedTab?.Tag as DockWindow;
             if (window == m_active || window == null) return;
             m_active = window;
             ActiveWindowChanged?.Invoke(this, new DockWindowEventArgs(window));
             // Focusing the window raises its GotFocus, which callers use to follow the active tab.
-            if (!window.ContainsFocus) window.Focus();
+            if (focus && !window.ContainsFocus) window.Focus();
         }
 
         void EnsureAreas()
@@ -220,7 +220,8 @@ namespace Telerik.WinControls.UI.Docking
             {
                 EventHandler activate = (sender, e) => Activate(((TabControl)sender).SelectedTab?.Tag as DockWindow);
                 tabs.SelectedIndexChanged += activate;
-                tabs.Enter += activate;
+                // A click into a window already has its focus target; taking the focus would swallow the click.
+                tabs.Enter += (sender, e) => Activate(((TabControl)sender).SelectedTab?.Tag as DockWindow, false);
                 tabs.MouseUp += OnTabsMouseUp;
             }
             foreach (var x in adopted) { x.Window.Parent.Controls.Remove(x.Window); Register(x.Window, x.Tool); Place(x.Window, x.Window == m_active); }

@@ -140,6 +140,16 @@ public class PluginSettings : IVRageEditorPluginSettings
             Editor = null;
         }
 
+        /// <summary>Gives the editor the X input focus, as a click would; with no window manager nothing else activates it.</summary>
+        public void Activate()
+        {
+            var display = XOpenDisplay(IntPtr.Zero);
+            XSetInputFocus(display, Editor.Handle, 2, IntPtr.Zero);
+            XCloseDisplay(display);
+            for (int i = 0; i < 100 && Form.ActiveForm != Editor; i++)
+                Pump();
+        }
+
         public static void Pump()
         {
             for (int i = 0; i < 10; i++)
@@ -197,5 +207,14 @@ public class PluginSettings : IVRageEditorPluginSettings
 
         [DllImport("libc")]
         static extern int unlink(string path);
+
+        [DllImport("libX11.so.6")]
+        static extern IntPtr XOpenDisplay(IntPtr name);
+
+        [DllImport("libX11.so.6")]
+        static extern int XSetInputFocus(IntPtr display, IntPtr window, int revertTo, IntPtr time);
+
+        [DllImport("libX11.so.6")]
+        static extern int XCloseDisplay(IntPtr display);
     }
 }

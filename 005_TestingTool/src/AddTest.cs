@@ -57,7 +57,7 @@ namespace TestingTool
                     string folder = Path.GetDirectoryName(file.FullName);
 
                     // the game also saves a backup .sbc, skip it
-                    if (folder.Contains(@"\Backup"))
+                    if (folder.Contains(Path.DirectorySeparatorChar + "Backup"))
                     {
                         continue;
                     }
@@ -80,9 +80,9 @@ namespace TestingTool
             // and recording cannot start.
             if (sessionList.Count != 0)
             {
-                SessionListBox.DataSource = new BindingSource(sessionList, null);
                 SessionListBox.DisplayMember = "Value";
                 SessionListBox.ValueMember = "Key";
+                SessionListBox.DataSource = new BindingSource(sessionList, null);
             }
         }
 

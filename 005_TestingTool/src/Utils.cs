@@ -55,8 +55,8 @@ namespace TestingTool
             double pixelTolerance = (double)PixelComparisonThreshold;
             // A case recorded with synchronized rendering is expected to reproduce frames exactly,
             // so both tolerances drop to zero and any pixel difference fails the comparison. This
-            // throws if the case folder has no SpaceEngineers.cfg.
-            if (CheckSyncRenderingFromCfg(Path.Combine(TestCasesDir, name, "SpaceEngineers.cfg")))
+            // throws if the case folder has no copy of the game's config.
+            if (CheckSyncRenderingFromCfg(Path.Combine(TestCasesDir, name, Settings.Default.GameAppName + ".cfg")))
             {
                 imageTolerance = 0;
                 pixelTolerance = 0;
@@ -281,10 +281,10 @@ namespace TestingTool
         {
             Color[,] resultArray = new Color[inputMap.Width, inputMap.Height];
             BitmapData bitmapData = inputMap.LockBits(new Rectangle(0, 0, inputMap.Width, inputMap.Height),
-                ImageLockMode.ReadOnly, inputMap.PixelFormat);
-            // Pixels are read as 4 bytes in B, G, R, A order, so this only fits 32-bit formats.
-            // Anything under 4 bytes per pixel reads past each pixel's bytes.
-            int bytesPerPixel = Image.GetPixelFormatSize(inputMap.PixelFormat) / 8;
+                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            // Pixels are locked as 32-bit ARGB, so other formats (24-bit RGB PNGs) are converted, and read
+            // as 4 bytes in B, G, R, A order.
+            int bytesPerPixel = 4;
             int heightInPixels = bitmapData.Height;
             int widthInBytes = bitmapData.Width * bytesPerPixel;
             byte* PtrFirstPixel = (byte*)bitmapData.Scan0;
@@ -415,9 +415,9 @@ namespace TestingTool
         public static void CopyScreenshots(string testFolder, DateTime startTime, bool isAddCase = false)
         {
             var directory = new DirectoryInfo(ScreenshotsDir);
-            // Screenshots are numbered in the order GetFiles returns them, which is not guaranteed
-            // to be sorted, so the index of each shot depends on that order.
-            FileInfo[] files = directory.GetFiles();
+            // Screenshots are numbered in name order (GetFiles returns them unsorted on Linux), so
+            // the indexes follow the order the game named them in.
+            FileInfo[] files = directory.GetFiles().OrderBy(file => file.Name).ToArray();
             List<string> filesToCopy = new List<string>();
             int i = 0;
             foreach (FileInfo file in files)

@@ -11,13 +11,15 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using System.Xml.Linq;
-using TestingTool;
-using TestingTool.Forms;
-using TestingTool.Properties;
 using Xunit;
 
 namespace VRage.Tests.TestingTool
 {
+    // Inside the namespace, so that these names come before the engine's VRage.Utils.
+    using global::TestingTool;
+    using global::TestingTool.Forms;
+    using global::TestingTool.Properties;
+
     // The tool's state is static (settings, running processes) and its folders come from the environment, so
     // these tests run alone, after the parallel ones.
     [CollectionDefinition("TestingTool", DisableParallelization = true)]
@@ -45,10 +47,11 @@ namespace VRage.Tests.TestingTool
             Settings.Default.GameDir = Settings.Default.GameDirDedicated = AppDomain.CurrentDomain.BaseDirectory;
             // The game's first start writes its config.
             Process.Start(new ProcessStartInfo(Path.Combine(Settings.Default.GameDir, "Game.exe")) { UseShellExecute = false }).WaitForExit();
+            // The base case's session goes once recorded, so a test can record a session of its own.
             AddSession("World");
-            AddSession("Tower");
             using (var main = new MainWindow())
-                BaseCase = Record(main, "World");
+                BaseCase = Record(main);
+            Directory.Delete(Path.Combine(Utils.UserSaveFolder, "World"), true);
         }
 
         public void Dispose()
@@ -69,16 +72,13 @@ namespace VRage.Tests.TestingTool
         }
 
         /// <summary>
-        /// Records a case on the session through AddTest, as the Add test button does, and returns its name.
+        /// Records a case on the session that AddTest offers first, as the Add test button does, and returns its name.
         /// </summary>
-        public static string Record(MainWindow main, string session, Action<IEnumerable<string>> checkSessions = null)
+        public static string Record(MainWindow main, Action<IEnumerable<string>> checkSessions = null)
         {
             main.Show();
             AddTest addTest = main.ShowAddTest();
-            var sessions = (ListBox)Field(addTest, "SessionListBox");
-            var items = sessions.Items.Cast<KeyValuePair<string, string>>().ToList();
-            checkSessions?.Invoke(items.Select(item => item.Value));
-            sessions.SelectedIndex = items.FindIndex(item => item.Value == session);
+            checkSessions?.Invoke(((ListBox)Field(addTest, "SessionListBox")).Items.Cast<KeyValuePair<string, string>>().Select(item => item.Value));
             ((Button)Field(addTest, "StartRecordingButton")).PerformClick();
             string name = ((TextBox)Field(addTest, "NameTextBox")).Text;
             Pump(() => addTest.IsDisposed);
@@ -143,10 +143,11 @@ namespace VRage.Tests.TestingTool
         [Fact]
         public void RecordingNamesTheCaseAfterItsSessionAndKeepsTheRunInOrder()
         {
-            // The game keeps backups inside a session's folder; they are no sessions.
+            // The game keeps a backup inside the session's folder, which is no session.
+            StandInFixture.AddSession("Tower");
             StandInFixture.AddSession(Path.Combine("Tower", "Backup", "1"));
-            m_cases.Add(Path.Combine(Utils.UserSaveFolder, "Tower", "Backup"));
-            string name = StandInFixture.Record(m_main, "Tower", sessions => Assert.Equal(new[] { "Tower", "World" }, sessions.OrderBy(session => session)));
+            m_cases.Add(Path.Combine(Utils.UserSaveFolder, "Tower"));
+            string name = StandInFixture.Record(m_main, sessions => Assert.Equal(new[] { "Tower" }, sessions));
             m_cases.Add(Path.Combine(Utils.TestCasesDir, name));
 
             Assert.Equal("Tower Case-async", name);
@@ -205,7 +206,7 @@ namespace VRage.Tests.TestingTool
             string name = CopyCase("Batch-async"), file = Path.Combine(m_fixture.Root, "batch.xml");
             m_main.SaveBatch(file, new List<string> { name });
 
-            Assert.Equal(new[] { name }, m_main.RunBatch(file).Select(result => result.TestName));
+            Assert.Equal(new[] { name }, m_main.RunBatch(BatchTest.FromFile(file)).Select(result => result.TestName));
         }
 
         [Fact]
@@ -315,17 +316,23 @@ namespace VRage.Tests.TestingTool
         }
 
         [Fact]
-        public void SavedSettingsReachTheComparisonsAndKeepTheOtherDefaults()
+        public void SavedSettingsReachTheComparisonsAndTheFirstStartKeepsTheDefaults()
         {
+            // The first start, with nothing saved yet, saves the game folder it found, as Program.Main does.
+            foreach (string file in Directory.GetFiles(m_fixture.Root, "user.config", SearchOption.AllDirectories))
+                File.Delete(file);
+            var first = new Settings();
+            first.GameDir = Settings.Default.GameDir;
+            first.Save();
+            Assert.Equal("none", new Settings().SelectedMask);
+
             var threshold = (NumericUpDown)m_main.m_settingControls["StatsComparisonThresholdUser"];
             threshold.Value = 0.25m;
             m_main.SaveSettings();
             try
             {
-                Settings.Default.Reload();
                 Assert.Equal(0.25m, Utils.StatsComparisonThreshold);
-                Assert.Equal(0.25m, Settings.Default.StatsComparisonThresholdUser);
-                Assert.Equal("none", Settings.Default.SelectedMask);
+                Assert.Equal(0.25m, new Settings().StatsComparisonThresholdUser);
             }
             finally
             {
@@ -366,7 +373,7 @@ namespace VRage.Tests.TestingTool
                 }
                 StandInFixture.AddSession("World");
                 m_main.ReloadCases();
-                string name = StandInFixture.Record(m_main, "World");
+                string name = StandInFixture.Record(m_main);
                 m_cases.Add(Path.Combine(Utils.TestCasesDir, name));
 
                 Assert.Equal(TestResult.TEST_SUCCESSFUL, Run(name));

@@ -84,7 +84,7 @@ namespace TestingTool.Forms {
 
 			// The mask keeps the imported file's name, so importing a file with an existing name
 			// replaces that mask.
-			string maskPathToSave = @"masks\" + Path.GetFileName(filename);
+			string maskPathToSave = Path.Combine("masks", Path.GetFileName(filename));
 			if (File.Exists(maskPathToSave)) {
 				File.Delete(maskPathToSave);
 			}

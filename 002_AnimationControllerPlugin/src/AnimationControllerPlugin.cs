@@ -70,6 +70,7 @@ namespace AnimationControllerPlugin
         public AnimationControllerPlugin()
         {
             DataLayer = new AnimationControllerPluginDataLayer();
+            WindowVariableList.DataLayer = DataLayer;
             m_animationControllerDebugging = new MyAnimationControllerDebugging(this);
 
             DataLayer.New();
@@ -205,7 +206,7 @@ namespace AnimationControllerPlugin
 
             if (wnd != null)
             {
-                wnd.ReloadFromData(reload: true);
+                wnd.ReloadFromData(reloadSMNodeList: true);
             }
         }
 
@@ -411,7 +412,7 @@ namespace AnimationControllerPlugin
 
                     if (animationStateMachine != null)
                     {
-                        animationStateMachine.ReloadFromData(reload: true, removeInvalidLinks: true);
+                        animationStateMachine.ReloadFromData(reloadStateMachinesList: true, reloadLayersList: true);
                         animationStateMachine.UnselectAnyObjects();
                     }
 
@@ -419,7 +420,7 @@ namespace AnimationControllerPlugin
 
                     if (animationTree != null)
                     {
-                        animationTree.ReloadFromData(reload: true);
+                        animationTree.ReloadFromData(reloadSMNodeList: true);
                     }
 
                     m_logManager.AddLog("Created new animation controller.", LogSeverity.Info);
@@ -468,7 +469,7 @@ namespace AnimationControllerPlugin
                     MyUsedMwms.ClearAll();
                     MyPathUtils.CurrentContentPath = MyPathUtils.GetContentPath(dlg.FileName);
 
-                    VRage.Game.ObjectBuilders.MyObjectBuilder_AnimationController animController = DataLayer.Controller;
+                    VRage.Game.ObjectBuilders.MyObjectBuilder_AnimationControllerDefinition animController = DataLayer.Controller;
 
                     // Outside the game's content folder no interaction nodes are built and MWM
                     // linking may fail, so the user gets a warning instead.
@@ -503,7 +504,7 @@ namespace AnimationControllerPlugin
 
                     if (animationStateMachine != null)
                     {
-                        animationStateMachine.ReloadFromData(reload: true, removeInvalidLinks: true);
+                        animationStateMachine.ReloadFromData(reloadStateMachinesList: true, reloadLayersList: true);
                         animationStateMachine.UnselectAnyObjects();
                         // Aligning the views after the reload centres the graph on the newly
                         // loaded content.
@@ -514,7 +515,7 @@ namespace AnimationControllerPlugin
 
                     if (animationTree != null)
                     {
-                        animationTree.ReloadFromData(reload: true);
+                        animationTree.ReloadFromData(reloadSMNodeList: true);
                         animationTree.AlignGraphView();
                     }
             

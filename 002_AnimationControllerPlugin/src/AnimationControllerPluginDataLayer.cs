@@ -2,6 +2,7 @@ using System;
 using VRage.Game.ObjectBuilders;
 using VRage.Game;
 using VRage.ObjectBuilders;
+using VRage.ObjectBuilders.Definitions;
 
 namespace AnimationControllerPlugin
 {
@@ -68,7 +69,7 @@ namespace AnimationControllerPlugin
             // reads back.
             var definitions = new MyObjectBuilder_Definitions
             {
-                Definitions = new MyObjectBuilder_DefinitionBase[] { Controller }
+                Definitions = { Controller }
             };
             try
             {

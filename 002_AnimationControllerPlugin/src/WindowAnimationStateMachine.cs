@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using AnimationControllerPlugin.DataInteraction;
 using AnimationControllerPlugin.Utils;
 using Graph;
-using VRage.Library.Utils;
 using VRage.Game.ObjectBuilders;
 using VRageMath;
 using MyPairFromTo = AnimationControllerPlugin.Utils.MyPairFromTo;

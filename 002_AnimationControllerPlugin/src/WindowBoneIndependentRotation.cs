@@ -64,7 +64,7 @@ namespace AnimationControllerPlugin
                     if (boneIndex == -1)
                     {
                         // Add missing bone
-                        lstBones.Items.Add(boneName);
+                        lstBones.Items.Add(boneName, true);
                     }
                     else // Check if index was not already found
                     {

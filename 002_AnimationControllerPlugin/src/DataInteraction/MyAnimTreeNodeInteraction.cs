@@ -5,6 +5,7 @@ using VRageMath;
 using VRage.Utils;
 using System.Drawing;
 using System.Drawing.Design;
+using Color = System.Drawing.Color;
 
 
 namespace AnimationControllerPlugin.DataInteraction

@@ -78,6 +78,10 @@ namespace AnimationControllerPlugin.DataInteraction
             {
                 return CreateNodeTrack(data, (MyObjectBuilder_AnimationTreeNodeTrack)node);
             }
+            else if ( node is MyObjectBuilder_AnimationTreeNodeIkTarget )
+            {
+                return data.Control == null ? null : AddResult(data, new MyAnimTreeNodeIkTargetInteraction((MyObjectBuilder_AnimationTreeNodeIkTarget)node, data.Control));
+            }
             return null;
         }
 
@@ -192,6 +196,12 @@ namespace AnimationControllerPlugin.DataInteraction
                 data.Result.Add(graphNode);
                 return graphNode;
             }
+        }
+
+        private MyAnimTreeNodeInteraction AddResult(MyCreateNodesData data, MyAnimTreeNodeInteraction graphNode)
+        {
+            data.Result.Add(graphNode);
+            return graphNode;
         }
 
         private MyAnimTreeNodeDynamicTrackInteraction CreateNodeDynamicTrack(MyCreateNodesData data, MyObjectBuilder_AnimationTreeNodeDynamicTrack nodeObjBuilder)

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using Graph;
 using Graph.Items;
 using VRage.Game;

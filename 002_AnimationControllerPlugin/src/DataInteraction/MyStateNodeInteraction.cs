@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
 using System.Linq;
-using AnimationControllerPlugin.DataInteraction.Attributes;
 using AnimationControllerPlugin.Utils;
 using Graph;
 using Graph.Items;

@@ -4,17 +4,17 @@ namespace AnimationControllerPlugin.Utils
 {
     public static class MyPathUtils
     {
-        static readonly char[] m_separatorArray = { '\\' };
+        static readonly char[] m_separatorArray = { '\\', '/' };
         public static string CurrentContentPath { get; set; }
 
         /// <summary>
-        /// Splits on backslashes only. Searching from the end, the first folder named "content"
+        /// Splits on backslashes and slashes. Searching from the end, the first folder named "content"
         /// (any case) or holding a "contentfolder" file is the root; returns what follows it, or
         /// null.
         /// </summary>
         public static string GetRelativePathFromContent(string path)
         {
-            string[] parts = path.Split(m_separatorArray, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = path.Split(m_separatorArray);
             int contentIndex = -1;
 
             for (int i = parts.Length - 1; i >= 0; i--)
@@ -28,7 +28,7 @@ namespace AnimationControllerPlugin.Utils
                 // Checks the prefix through part i, each pass one level shorter.
                 string[] subParts = new string[i + 1];
                 System.Array.Copy(parts, 0, subParts, 0, subParts.Length);
-                if (File.Exists(string.Join("\\", subParts) + "\\contentfolder"))
+                if (File.Exists(Path.Combine(string.Join(Path.DirectorySeparatorChar.ToString(), subParts), "contentfolder")))
                 {
                     contentIndex = i;
                     break;
@@ -49,7 +49,7 @@ namespace AnimationControllerPlugin.Utils
         /// </summary>
         public static string GetContentPath(string path)
         {
-            string[] parts = path.Split(m_separatorArray, System.StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = path.Split(m_separatorArray);
             int contentIndex = -1;
 
             for (int i = parts.Length - 1; i >= 0; i--)
@@ -62,8 +62,8 @@ namespace AnimationControllerPlugin.Utils
 
                 string[] subParts = new string[i + 1];
                 System.Array.Copy(parts, 0, subParts, 0, subParts.Length);
-                string contentPath = string.Join("\\", subParts);
-                if (File.Exists(contentPath + "\\contentfolder"))
+                string contentPath = string.Join(Path.DirectorySeparatorChar.ToString(), subParts);
+                if (File.Exists(Path.Combine(contentPath, "contentfolder")))
                 {
                     return contentPath;
                 }
@@ -74,8 +74,8 @@ namespace AnimationControllerPlugin.Utils
 
             string[] newParts = new string[contentIndex + 1];
             System.Array.Copy(parts, 0, newParts, 0, newParts.Length);
-            // Empty entries are dropped by the split, so a leading "\\" is not kept in the result.
-            return string.Join("\\", newParts);
+            // Empty entries are kept, so a leading separator (a rooted path) stays in the result.
+            return string.Join(Path.DirectorySeparatorChar.ToString(), newParts);
         }
 
         public static string GetAbsolutePath(string path)
@@ -83,9 +83,9 @@ namespace AnimationControllerPlugin.Utils
             if (CurrentContentPath == null)
                 return path;
 
-            // Joins with a backslash, unchecked; with no content path, the input is returned as it
-            // is.
-            return CurrentContentPath + "\\" + path;
+            // A relative path is stored with backslashes; with no content path, the input is
+            // returned as it is.
+            return Path.Combine(CurrentContentPath, path.Replace('\\', Path.DirectorySeparatorChar));
         }
     }
 }

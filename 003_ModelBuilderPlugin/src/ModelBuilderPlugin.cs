@@ -189,7 +189,7 @@ namespace ModelBuilderPlugin
                 builderTab.Name = "builderRibbonTab";
                 builderTab.Text = "Builder";
                 builderTab.Visibility = Telerik.WinControls.ElementVisibility.Visible;
-                ribbon.CommandTabs.AddRange(new RadItem[] { builderTab });
+                ribbon.CommandTabs.AddRange(new Telerik.WinControls.RadItem[] { builderTab });
             }
 
             // The placeholder "ListItem" entries added to this list exist only until
@@ -360,11 +360,11 @@ namespace ModelBuilderPlugin
                 // Cuts the session content root off the file's directory by character count, so
                 // every scene file returned must sit under ContentPath; a shorter directory makes
                 // Remove throw. For content "C:\Art" and "C:\Art\Ships\hull.fbx" this leaves
-                // "\Ships", which gives a doubled separator in the output path below.
+                // "\Ships", whose leading separator is trimmed in the output path below.
                 var relPath = Path.GetDirectoryName(fbxPath).Remove(0, m_currentBuilderSession.ContentPath.Length);
                 // The output mirrors the source tree under OutputPath with the .mwm extension,
-                // e.g. "D:\Out" + "\" + "\Ships" + "\" + "hull.mwm".
-                var mwmPath = (m_currentBuilderSession.OutputPath + @"\" + relPath + @"\" + Path.GetFileNameWithoutExtension(fbxPath) + ".mwm");
+                // e.g. "D:\Out\Ships\hull.mwm".
+                var mwmPath = Path.Combine(m_currentBuilderSession.OutputPath ?? "", relPath.TrimStart(Path.DirectorySeparatorChar), Path.GetFileNameWithoutExtension(fbxPath) + ".mwm");
                 if (File.Exists(mwmPath))
                 {
                     // The model is compared against the scene file and its sibling .hkt and .xml

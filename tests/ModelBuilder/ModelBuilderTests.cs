@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Text;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
 using Xunit;
@@ -198,6 +197,21 @@ namespace VRage.Tests.ModelBuilder
         }
 
         /// <summary>
+        /// The game folder that Check Content looks in under the sources: the analyzer's own string just before
+        /// "Content", read from its code rather than written again here.
+        /// </summary>
+        static string GameFolder()
+        {
+            var method = typeof(ModelBuilderPlugin.Diagnostics.ContentAnalyzer).GetMethod("m_analyzeButton_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var il = method.GetMethodBody().GetILAsByteArray();
+            var strings = new System.Collections.Generic.List<string>();
+            for (int i = 0; i + 4 < il.Length; i++)
+                if (il[i] == 0x72 && il[i + 4] == 0x70)
+                    strings.Add(method.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+            return strings[strings.IndexOf("Content") - 1];
+        }
+
+        /// <summary>
         /// Makes a sources folder whose code marks Model and Icon as content files, with the content files and
         /// one definition file, then runs Check Content on it; returns the missing and the unreferenced list.
         /// </summary>
@@ -206,7 +220,7 @@ namespace VRage.Tests.ModelBuilder
             var sources = NewFolder();
             Write(Path.Combine(sources, "Sources", "Things", "MyObjectBuilder_Thing.cs"), "public class MyObjectBuilder_Thing\n{\n" +
                 "    [ModdableContentFile(\"mwm\")]\n    public string Model;\n    [ModdableContentFile(\"dds\")]\n    public string Icon = null;\n}\n");
-            var content = Path.Combine(sources, "SpaceEngineers", "Content");
+            var content = Path.Combine(sources, GameFolder(), "Content");
             foreach (var file in contentFiles)
                 Write(Path.Combine(content, file));
             Write(Path.Combine(content, "Data", definitionName), definition);

@@ -82,10 +82,10 @@ namespace ModelBuilderPlugin.Diagnostics
             // If neither radio is checked, contentPath stays empty, and the Exists check below
             // rejects it.
             if (m_spaceRadio.CheckState == CheckState.Checked)
-                contentPath = m_sourcesBrowseEditor.Value + "\\SpaceEngineers\\Content";
+                contentPath = Path.Combine(m_sourcesBrowseEditor.Value, "SpaceEngineers", "Content");
 
             if (m_medievalRadio.CheckState == CheckState.Checked)
-                contentPath = m_sourcesBrowseEditor.Value + "\\MedievalEngineers\\Content";
+                contentPath = Path.Combine(m_sourcesBrowseEditor.Value, "MedievalEngineers", "Content");
 
             if (!Directory.Exists(contentPath))
             {
@@ -101,13 +101,12 @@ namespace ModelBuilderPlugin.Diagnostics
 
             if (contentPath != string.Empty)
             {
-                // Extension matching is case-sensitive, so upper-case extensions are not
-                // collected.
-                var allFiles = Directory.EnumerateFiles(contentPath, "*.*", SearchOption.AllDirectories).Where(s => s.EndsWith(".xwm") || s.EndsWith(".dds") || s.EndsWith(".mwm") || s.EndsWith(".mwl") || s.EndsWith(".wmv") || s.EndsWith(".wav") || s.EndsWith(".vx2")).ToList();
+                // Extension matching ignores case.
+                var allFiles = Directory.EnumerateFiles(contentPath, "*.*", SearchOption.AllDirectories).Where(s => new[] { ".xwm", ".dds", ".mwm", ".mwl", ".wmv", ".wav", ".vx2" }.Contains(Path.GetExtension(s).ToLowerInvariant())).ToList();
 
                 List<string> excludedFolders = new List<string>();
                 // Any path containing this text is skipped. The match is case-sensitive.
-                excludedFolders.Add("Content\\Worlds");
+                excludedFolders.Add(Path.Combine("Content", "Worlds"));
 
                 fileHashSet = new Dictionary<string, List<string>>();
 
@@ -136,7 +135,7 @@ namespace ModelBuilderPlugin.Diagnostics
                 }
 
                 // Definitions are read only from the Data folder under the content path.
-                var xmlDefinitionFilterFiles = Directory.EnumerateFiles(contentPath + "\\Data", "*.*", SearchOption.AllDirectories).Where(s => s.EndsWith(".sbc") || s.EndsWith(".gsc") || s.EndsWith(".sbx"));
+                var xmlDefinitionFilterFiles = Directory.EnumerateFiles(Path.Combine(contentPath, "Data"), "*.*", SearchOption.AllDirectories).Where(s => new[] { ".sbc", ".gsc", ".sbx" }.Contains(Path.GetExtension(s).ToLowerInvariant()));
                 xmlDefinitionFiles.AddRange(xmlDefinitionFilterFiles);
             }
 
@@ -368,10 +367,10 @@ namespace ModelBuilderPlugin.Diagnostics
 
         private void AnalyzeEntry(string propName, string innerText, Dictionary<string, List<string>> contentFiles, DefinitionFileInfo defFileInfo, List<string> contentFilesFound)
         {
-            // Slashes and case are normalized to match the lowercase, backslash-separated keys and
+            // Slashes and case are normalized to match the lowercase, separator-normalized keys and
             // folders built in m_analyzeButton_Click.
             var innerTextTransformed = innerText;
-            innerTextTransformed = innerTextTransformed.Replace('/', '\\');
+            innerTextTransformed = innerTextTransformed.Replace('\\', '/').Replace('/', Path.DirectorySeparatorChar);
             innerTextTransformed = innerTextTransformed.ToLowerInvariant();
 
             String dir = Path.GetFileName(innerTextTransformed);
@@ -427,7 +426,7 @@ namespace ModelBuilderPlugin.Diagnostics
             foreach (var subdir in subdirs)
             {
                 // Source files under any path containing "\bin\" are ignored.
-                if (subdir.Contains("\\bin\\"))
+                if (subdir.Contains(Path.DirectorySeparatorChar + "bin" + Path.DirectorySeparatorChar))
                 {
                     continue;
                 }

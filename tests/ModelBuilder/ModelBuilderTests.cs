@@ -202,7 +202,7 @@ namespace VRage.Tests.ModelBuilder
         /// </summary>
         static string GameFolder()
         {
-            var method = typeof(ModelBuilderPlugin.Diagnostics.ContentAnalyzer).GetMethod("m_analyzeButton_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            var method = typeof(global::ModelBuilderPlugin.Diagnostics.ContentAnalyzer).GetMethod("m_analyzeButton_Click", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             var il = method.GetMethodBody().GetILAsByteArray();
             var strings = new System.Collections.Generic.List<string>();
             for (int i = 0; i + 4 < il.Length; i++)

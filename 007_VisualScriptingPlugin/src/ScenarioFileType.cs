@@ -1,15 +1,4 @@
 using System.Windows;
-using ObjectBuilders;
-using PluginBase;
-using Sandbox.CommonLib.ObjectBuilders;
-using Sandbox.Definitions;
-using Sandbox.Engine.Voxels;
-using Sandbox.Game.Entities;
-using Sandbox.Game.EntityComponents;
-using Sandbox.Game.Multiplayer;
-using Sandbox.Game.SessionComponents;
-using Sandbox.Game.SessionComponents.Clipboard;
-using Sandbox.Game.World;
 using Sandbox.Graphics;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Docking;
@@ -22,7 +11,6 @@ using VRage.Game.Definitions;
 using VRage.Game.Entity;
 using VRage.Game.ModAPI;
 using VRage.Game.VisualScripting;
-using VRage.Game.VisualScripting.Utils;
 using VRage.Input;
 using VRage.ObjectBuilders;
 using VRage.Utils;
@@ -32,8 +20,6 @@ using VRageEditor.Managers.Logger;
 using VRageMath;
 using VisualScriptingPlugin;
 using VisualScriptingPlugin.Utils;
-using VisualScriptingPlugin.Windows;
-using TextPanelHudEntityParams = Sandbox.Game.EntityComponents.TextPanelHudEntityParams;
 
 namespace VisualScriptingPlugin
 {

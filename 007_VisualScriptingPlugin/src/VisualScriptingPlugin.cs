@@ -21,7 +21,6 @@ using VRage.Game.ObjectBuilders.VisualScripting;
 using VRage.Game.VisualScripting;
 using VRage.Game.VisualScripting.ScriptBuilder;
 using VRage.ObjectBuilders;
-using VRage.Plugins;
 using VRage.Utils;
 using VRageEditor;
 using VRageEditor.Managers.Logger;
@@ -179,7 +178,7 @@ namespace VisualScriptingPlugin
                     return false;
                 }
 
-                var userDir = Path.Combine(m_editor.UserPath.Remove(m_editor.UserPath.LastIndexOf('\\')), "SpaceEngineers");
+                var userDir = Path.Combine(Path.GetDirectoryName(m_editor.UserPath), "SpaceEngineers");
                 // MyFileSystem is reset before Init so it can be initialised again with the
                 // configured content path.
                 MyFileSystem.Reset();

@@ -5,10 +5,8 @@ using System.Windows.Forms;
 using Telerik.WinControls.UI;
 using Telerik.WinControls.UI.Docking;
 using VisualScriptingPlugin.Utils;
-using VisualScriptingPlugin.Utils.Graph;
 using Graph;
 using Graph.Compatibility;
-using Graph.Drawing;
 using Graph.Items;
 using VRage.FileSystem;
 using VRage.ObjectBuilders;
@@ -16,11 +14,10 @@ using System.IO;
 using System.Xml;
 using VRage.Utils;
 using System.Xml.Linq;
-using Graph.Connection;
 using VRage.Game.ObjectBuilders.Campaign;
 using VRage;
 using VRage.Game.ObjectBuilders.VisualScripting;
-using VRageEditor.Managers;
+using Logger = VRageEditor.Managers.Logger;
 using VRageMath;
 
 namespace VisualScriptingPlugin

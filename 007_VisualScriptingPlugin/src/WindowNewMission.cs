@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
 using VRage.FileSystem;
-using VRage.Plugins;
 
 namespace VisualScriptingPlugin
 {

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Telerik.WinControls.UI;
-using VRage.Plugins;
 
 namespace VisualScriptingPlugin
 {

@@ -9,7 +9,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using VRageMath;
-using VRageEditor.Managers;
+using Logger = VRageEditor.Managers.Logger;
 using VRage.Game.ObjectBuilders.VisualScripting;
 using System.Reflection;
 using System.Runtime.CompilerServices;

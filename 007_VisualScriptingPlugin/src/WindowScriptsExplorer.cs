@@ -32,7 +32,6 @@ namespace VisualScriptingPlugin
             miAddExistingCommonScript.Click += miAddExistingCommonScript_Click;
             miAddExistingObjectiveScript.Click += miAddExistingObjectiveScript_Click;
             miDeleteScript.Click += miDeleteScript_Click;
-            miRenameScript.Click += miRenameScript_Click;
         }
 
         /// <summary>

@@ -532,9 +532,9 @@ namespace VisualScriptingPlugin.Nodes
                 else
                 {
                     // if loading a mod world, see if the dependency is in the mod's folder obtained from parentFilePath
-                    string relativeParentPath = parentFilePath.Replace(MyFileSystem.ModsPath + "\\", "");
+                    string relativeParentPath = parentFilePath.Replace(MyFileSystem.ModsPath + Path.DirectorySeparatorChar, "");
                     // Throws if the parent path has no backslash after the Mods prefix is removed.
-                    relativeParentPath = relativeParentPath.Remove(relativeParentPath.IndexOf('\\'));
+                    relativeParentPath = relativeParentPath.Remove(relativeParentPath.IndexOf(Path.DirectorySeparatorChar));
                     string modCompleteFilePath = Path.Combine(MyFileSystem.ModsPath, relativeParentPath, filePath);
                     string vanillaCompleteFilePath = Path.Combine(MyFileSystem.ContentPath, filePath);
                     // A mod dependency is looked up in the mod folder first, then in the content
@@ -845,6 +845,7 @@ namespace VisualScriptingPlugin.Nodes
                 else // save a new file into the corresponding folder (mission vs common)
                 {
                     string targetDir = Path.Combine(Path.GetDirectoryName(CurrentScenarioFile), "Scripts", missionName);
+                    MyFileSystem.EnsureDirectoryExists(targetDir);
                     filePath = Path.Combine(targetDir, ActiveScriptName + ".vs");
                 }
                 // The result of SaveScript is ignored; true means only that a save was attempted.
@@ -1623,7 +1624,8 @@ namespace VisualScriptingPlugin.Nodes
 
             // most basic case where file is a common script
             // copy the file to the scenario
-            string destinationPath = Path.Combine(Path.Combine(directory, scenarioName, "Scripts","Common"), Path.GetFileName(filePath));
+            string destinationPath = Path.Combine(Path.Combine(directory, "Scripts","Common"), Path.GetFileName(filePath));
+            MyFileSystem.EnsureDirectoryExists(Path.GetDirectoryName(destinationPath));
             // Overwrites any file of the same name in Scripts\\Common; Load is asked to prompt if
             // that name is already loaded.
             File.Copy(filePath, destinationPath, true);
@@ -1643,7 +1645,7 @@ namespace VisualScriptingPlugin.Nodes
 
             // most basic case where file is an objective script
             // copy the file to the scenario
-            string destinationPath = Path.Combine(Path.Combine(directory, scenarioName, "Scripts", missionName), Path.GetFileName(filePath));
+            string destinationPath = Path.Combine(Path.Combine(directory, "Scripts", missionName), Path.GetFileName(filePath));
             File.Copy(filePath, destinationPath, true);
 
             MyObjectBuilder_VSFiles objectBuilder;

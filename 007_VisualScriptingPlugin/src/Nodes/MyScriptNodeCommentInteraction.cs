@@ -1,7 +1,6 @@
 using System.Drawing;
 using Graph;
 using Graph.Items;
-using Sandbox.Game.Gui;
 using VRage.Game;
 using VRage.Game.ObjectBuilders.VisualScripting;
 using static System.String;

@@ -5,7 +5,7 @@ using System.ComponentModel;
 using VisualScriptingPlugin.Utils;
 using VRage.Game;
 using VRage.Game.ObjectBuilders.VisualScripting;
-using VRageEditor.Managers;
+using Logger = VRageEditor.Managers.Logger;
 
 namespace VisualScriptingPlugin.Nodes
 {

@@ -15,16 +15,16 @@ namespace VisualScriptingPlugin.Nodes
     {
         private const string TITLE = "";
 
-        public abstract Type GetInputType(NodeConnector input);
-        public abstract Type GetOutputType(NodeConnector output);
+        public virtual Type GetInputType(NodeConnector input) { return null; }
+        public virtual Type GetOutputType(NodeConnector output) { return null; }
 
-        public abstract void OnNodeConnected(NodeConnection connection);
-        public abstract void OnNodeDisconnected(NodeConnection connection);
+        public virtual void OnNodeConnected(NodeConnection connection) { }
+        public virtual void OnNodeDisconnected(NodeConnection connection) { }
 
-        public abstract string GetParamNameFromConnection(NodeConnection connection);
-        public abstract NodeItem GetItemFromParamName(string name);
+        public virtual string GetParamNameFromConnection(NodeConnection connection) { return null; }
+        public virtual NodeItem GetItemFromParamName(string name) { return null; }
 
-        public abstract NodeItem GetSequenceFlowItem();
+        public virtual NodeItem GetSequenceFlowItem() { return null; }
 
         public abstract void RecreateConnections();
 

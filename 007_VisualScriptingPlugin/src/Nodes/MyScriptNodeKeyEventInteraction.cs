@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Graph;
 using Graph.Items;
-using Sandbox.Definitions;
 using VisualScriptingPlugin.Utils;
 using VRage.Game;
 using VRage.Game.VisualScripting;

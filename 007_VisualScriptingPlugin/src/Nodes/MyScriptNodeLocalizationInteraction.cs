@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Graph;
 using Graph.Items;
-using Sandbox.Definitions;
 using VisualScriptingPlugin.Utils;
 using VRage.Game;
 using VRage.Game.ObjectBuilders;

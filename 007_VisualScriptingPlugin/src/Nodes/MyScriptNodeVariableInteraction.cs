@@ -8,9 +8,9 @@ using System.Linq;
 using VisualScriptingPlugin.Utils;
 using VRage.Game;
 using VRage.Game.VisualScripting;
-using VRage.Game.VisualScripting.Utils;
 using VRageEditor.Managers.Logger;
 using VRageMath;
+using Color = System.Drawing.Color;
 
 namespace VisualScriptingPlugin.Nodes
 {

@@ -185,8 +185,8 @@ namespace VisualScriptingPlugin.Utils
 				}
 
 				// Remove first two directories
-				path = path.Remove(0, path.IndexOf('\\') + 1);
-				path = path.Remove(0, path.IndexOf('\\') + 1);
+				path = path.Remove(0, path.IndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
+				path = path.Remove(0, path.IndexOf(System.IO.Path.DirectorySeparatorChar) + 1);
 			}
 			return path;
 		}

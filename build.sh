@@ -14,7 +14,7 @@ set +e
 status=0
 rm -f tests/bin/results.txt
 for filter in -nonamespace -namespace; do
-    xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/VRage.Tests.dll \
+    timeout 1800 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/VRage.Tests.dll \
         -noshadow $filter VRage.Tests.TexturePacking | tee -a tests/bin/results.txt
     [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
 done

@@ -39,7 +39,10 @@ namespace VRage.Tests.Editor
             Directory.CreateDirectory(Path.Combine(Root, "bin"));
             symlink(Path.Combine(BuiltLayout, "EditorContent"), Path.Combine(Root, "EditorContent"));
             if (builtPlugins)
+            {
                 symlink(Path.Combine(BuiltLayout, "Plugins"), Path.Combine(Root, "Plugins"));
+                ConfigureBuiltPlugins(Path.Combine(Root, "config"));
+            }
             else
                 Directory.CreateDirectory(Path.Combine(Root, "Plugins", "Default", "Profile"));
             var launcher = Path.Combine(Root, "bin", "Launcher.dll");
@@ -47,6 +50,17 @@ namespace VRage.Tests.Editor
             m_create = Assembly.LoadFrom(launcher).GetType("Launcher").GetMethod("Create");
             AppDomain.CurrentDomain.SetData("EditorTests.Events", Events);
             VRage.Game.MyFinalBuildConstants.APP_VERSION = new MyVersion(1);
+        }
+
+        /// <summary>
+        /// Gives the built plug-ins the settings they ask for at start: the visual-scripting plug-in a game content folder.
+        /// </summary>
+        public static void ConfigureBuiltPlugins(string configHome)
+        {
+            var content = Directory.CreateDirectory(Path.Combine(configHome, "GameContent")).FullName;
+            Directory.CreateDirectory(Path.Combine(configHome, "VRageEditor"));
+            File.WriteAllText(Path.Combine(configHome, "VRageEditor", "vs_settings.xml"),
+                "<VisualScriptingPluginSettings><GameContentPath>" + content + "</GameContentPath></VisualScriptingPluginSettings>");
         }
 
         public string ProfileFolder { get { return Path.Combine(Root, "config", "VRageEditor", "Default"); } }

@@ -197,8 +197,14 @@ namespace VRage.Tests.Editor
             {
                 var start = new ProcessStartInfo("mono", "\"" + Path.Combine(EditorHost.BuiltLayout, "bin", "VRageEditor.exe") + "\" IsAutomaticRun") { UseShellExecute = false, WorkingDirectory = folder };
                 start.EnvironmentVariables["XDG_CONFIG_HOME"] = folder;
+                EditorHost.ConfigureBuiltPlugins(folder);
                 using (var process = Process.Start(start))
-                    Assert.True(process.WaitForExit(60000));
+                {
+                    bool exited = process.WaitForExit(60000);
+                    if (!exited)
+                        process.Kill();
+                    Assert.True(exited);
+                }
                 var result = File.ReadAllText(Path.Combine(folder, "AutomaticTestRun.test"));
                 Assert.Contains(result, new[] { "true", "false" });
                 // With all four plug-ins in, the last one to start decides.

@@ -10,9 +10,8 @@ namespace ModelViewerPlugin
     using System.Windows.Forms;
     using System.Xml.Serialization;
     using Havok;
-    using ModelViewerPlugin.RenderView;
+    using global::ModelViewerPlugin.RenderView;
     using Telerik.WinControls;
-    using Telerik.WinControls.RadDock.Windows.SlideWindows;
     using Telerik.WinControls.UI;
     using Telerik.WinControls.UI.Docking;
     using VRage;

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using VRageRender.Import;
 using VRageRender;
 using MwmBuilder.Configuration;
-using MwmBuilder.Utils;
 using VRageEditor.Validators;
 
 namespace ModelViewerPlugin

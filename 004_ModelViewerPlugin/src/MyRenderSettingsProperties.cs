@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using VRageMath;
-using VRageEditor.Utils;
 
 namespace ModelViewerPlugin
 {

@@ -11,7 +11,6 @@ using VRage;
 using VRage.Game;
 using VRageRender;
 using VRage.FileSystem;
-using VRageEditor.Utils;
 
 namespace ModelViewerPlugin
 {

@@ -10,7 +10,6 @@ namespace ModelViewerPlugin
     using System.Runtime.InteropServices;
     using System.Windows.Forms;
     using Telerik.WinControls.UI;
-    using VRageRender.Utils;
 
     public class WindowModelViewerPicker : System.Windows.Forms.Form
     {
@@ -240,14 +239,11 @@ namespace ModelViewerPlugin
             m_nodeCache.Clear();
             List<string> invalid = new List<string>();
 
-            foreach (string path in m_tool.Settings.PickerRootFolders)
+            foreach (string path in m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders)
             {
                 if (Directory.Exists(path))
                 {
-                    SHGetFileInfo(path, 0, ref m_shinfo, Marshal.SizeOf(m_shinfo),
-                        SHGFI_ICON | SHGFI_SMALLICON);
-
-                    Image smallfolder = Icon.FromHandle(m_shinfo.hIcon).ToBitmap();
+                    Image smallfolder = FolderIcon(path);
                     // Roots are keyed by full path, while subfolders are keyed by folder name. Two
                     // roots with the same leaf name therefore stay separate.
                     CreateNodeCache(path, m_nodeCache.AddDirectory(path, path, smallfolder));
@@ -261,7 +257,30 @@ namespace ModelViewerPlugin
             // it is being enumerated.
             foreach (string invalidPath in invalid)
             {
-                m_tool.Settings.PickerRootFolders.Remove(invalidPath);
+                m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders.Remove(invalidPath);
+            }
+        }
+
+        /// <summary>
+        /// The shell's small icon of the folder; without the Windows shell (the calls throw) a plain icon.
+        /// </summary>
+        private Image FolderIcon(string path)
+        {
+            try
+            {
+                SHGetFileInfo(path, 0, ref m_shinfo, Marshal.SizeOf(m_shinfo),
+                    SHGFI_ICON | SHGFI_SMALLICON);
+
+                Image smallfolder = Icon.FromHandle(m_shinfo.hIcon).ToBitmap();
+                // ToBitmap copies the pixels, so the shell icon handle can be released
+                // right away. Without this, every scanned folder would keep a GDI icon
+                // handle open.
+                DestroyIcon(m_shinfo.hIcon);
+                return smallfolder;
+            }
+            catch (Exception)
+            {
+                return SystemIcons.Application.ToBitmap();
             }
         }
 
@@ -276,18 +295,11 @@ namespace ModelViewerPlugin
                         // A hidden folder is skipped together with everything beneath it.
                         if ((new DirectoryInfo(dir).Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
                         {
-                            SHGetFileInfo(dir, 0, ref m_shinfo, Marshal.SizeOf(m_shinfo),
-                                SHGFI_ICON | SHGFI_SMALLICON);
-
-                            Image smallfolder = Icon.FromHandle(m_shinfo.hIcon).ToBitmap();
-                            // ToBitmap copies the pixels, so the shell icon handle can be released
-                            // right away. Without this, every scanned folder would keep a GDI icon
-                            // handle open.
-                            DestroyIcon(m_shinfo.hIcon);
+                            Image smallfolder = FolderIcon(dir);
                             CreateNodeCache(dir, currentNodeCache.AddDirectory(Path.GetFileName(dir), dir, smallfolder));
                         }
                     }
-                    foreach (string file in Directory.GetFiles(path, "*.mwm"))
+                    foreach (string file in Directory.GetFiles(path).Where(x => x.EndsWith(".mwm", StringComparison.OrdinalIgnoreCase)))
                     {
                         if ((new FileInfo(file).Attributes & FileAttributes.Hidden) != FileAttributes.Hidden)
                         {
@@ -337,7 +349,7 @@ namespace ModelViewerPlugin
             FolderBrowserDialog fbd = new FolderBrowserDialog();
             if (fbd.ShowDialog() == DialogResult.OK)
             {
-                m_tool.Settings.PickerRootFolders.Add(fbd.SelectedPath);
+                m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders.Add(fbd.SelectedPath);
                 CreateNodeCache();
                 TriggerTreeRefresh();
             }
@@ -365,18 +377,18 @@ namespace ModelViewerPlugin
             }
 
             // Removing is allowed only while the selected node is one of the root folders.
-            removeRootButton.Enabled = m_tool.Settings.PickerRootFolders.Contains(node.Tag);
+            removeRootButton.Enabled = m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders.Contains(node.Tag);
         }
         private void removeRootButton_Click(object sender, EventArgs e)
         {
-            if (radTreeViewFiles.SelectedNode != null && radTreeViewFiles.SelectedNode.Tag != null && m_tool.Settings.PickerRootFolders.Contains(radTreeViewFiles.SelectedNode.Tag))
+            if (radTreeViewFiles.SelectedNode != null && radTreeViewFiles.SelectedNode.Tag != null && m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders.Contains(radTreeViewFiles.SelectedNode.Tag))
             {
-                m_tool.Settings.PickerRootFolders.Remove((string) radTreeViewFiles.SelectedNode.Tag);
+                m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders.Remove((string) radTreeViewFiles.SelectedNode.Tag);
                 // Root nodes are keyed by their full path, and their display text is that same
                 // path. Only for roots does Text match the dictionary key.
                 m_nodeCache.Children.Remove(radTreeViewFiles.SelectedNode.Text);
                 radTreeViewFiles.SelectedNode.Remove();
-                if (m_tool.Settings.PickerRootFolders.Count == 0)
+                if (m_tool.ModelViewerSettings.PluginSettings.PickerRootFolders.Count == 0)
                 {
                     removeRootButton.Enabled = false;
                 }

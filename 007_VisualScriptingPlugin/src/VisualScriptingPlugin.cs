@@ -46,7 +46,7 @@ namespace VisualScriptingPlugin
 
         public void Dispose()
         {
-            MyLog.Default.Flush();
+            MyLog.Default?.Flush();
         }
 
         #endregion

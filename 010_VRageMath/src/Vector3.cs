@@ -78,5 +78,8 @@ namespace VRageMath
         public override bool Equals(object obj) { return obj is Vector3 v && this == v; }
         public override int GetHashCode() { return (X.GetHashCode() * 397 ^ Y.GetHashCode()) * 397 ^ Z.GetHashCode(); }
         public override string ToString() { return string.Format(CultureInfo.CurrentCulture, "X:{0} Y:{1} Z:{2}", X, Y, Z); }
+
+        /// <summary>False when a component is not a number or infinite.</summary>
+        public bool IsValid() { return !float.IsNaN(X) && !float.IsNaN(Y) && !float.IsNaN(Z) && !float.IsInfinity(X) && !float.IsInfinity(Y) && !float.IsInfinity(Z); }
     }
 }

@@ -89,5 +89,6 @@ namespace VRageMath
         public override bool Equals(object obj) { return obj is Vector3D v && this == v; }
         public override int GetHashCode() { return (X.GetHashCode() * 397 ^ Y.GetHashCode()) * 397 ^ Z.GetHashCode(); }
         public override string ToString() { return string.Format(CultureInfo.CurrentCulture, "X:{0} Y:{1} Z:{2}", X, Y, Z); }
+        public string ToString(string format) { return string.Format(CultureInfo.CurrentCulture, "X:{0} Y:{1} Z:{2}", X.ToString(format), Y.ToString(format), Z.ToString(format)); }
     }
 }

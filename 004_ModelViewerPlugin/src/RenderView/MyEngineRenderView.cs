@@ -3,7 +3,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using PluginSettings;
+using static ModelViewerPlugin.PluginSettings;
 using Telerik.WinControls.UI.Docking;
 using VRage;
 using VRage.FileSystem;

@@ -5,7 +5,6 @@ using VRage;
 using VRage.Utils;
 using VRageMath;
 using VRage.Library.Utils;
-using VRage.Import;
 using VRageRender;
 using VRageRender.Animations;
 using VRageRender.Import;

@@ -75,5 +75,19 @@ namespace VRage.Utils
                 m_writer = null;
             }
         }
+
+        /// <summary>
+        /// The option names the area the line is about; every option is written.
+        /// </summary>
+        public void WriteLine(string message, LoggingOptions option)
+        {
+            WriteLine(message);
+        }
+    }
+
+    [Flags]
+    public enum LoggingOptions
+    {
+        LOADING_MODELS = 1 << 0
     }
 }

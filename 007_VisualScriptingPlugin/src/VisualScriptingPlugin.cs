@@ -277,10 +277,8 @@ namespace VisualScriptingPlugin
                 ribbon.CommandTabs.AddRange(new[] { tab });
             }
 
-            // The lookup key "ScenarioGroup" differs from the Name given to the new group
-            // ("ScenarioBarGroup"), so this lookup does not find a group created here.
             RadRibbonBarGroup newGroup =
-            tab.Items["ScenarioGroup"] as RadRibbonBarGroup;
+            tab.Items["ScenarioBarGroup"] as RadRibbonBarGroup;
 
             if (newGroup == null)
             {
@@ -368,10 +366,8 @@ namespace VisualScriptingPlugin
 
 			}
 
-            // As above, the lookup key "TesterGroup" differs from the created Name
-            // "TesterBarGroup".
             var testerGroup =
-            tab.Items["TesterGroup"] as RadRibbonBarGroup;
+            tab.Items["TesterBarGroup"] as RadRibbonBarGroup;
 
             if (testerGroup == null)
             {
@@ -1185,6 +1181,7 @@ namespace VisualScriptingPlugin
                 VisualScriptingTools.Log.AddLog(string.Format("Script {0}: Build Successful.", scriptName), LogSeverity.Info);
                 return;
             }
+            VisualScriptingTools.Log.AddLog(result, LogSeverity.Error);
             RadMessageBox.Show(result, "Diagnostics", MessageBoxButtons.OK, RadMessageIcon.Info);
         }
 

@@ -218,7 +218,7 @@ namespace VisualScriptingPlugin
             }
 
             Node node = new Graph.Node("Mission");
-            NodeTextBoxItem textBox = new NodeTextBoxItem(name);
+            NodeTextBoxItem textBox = new NodeTextBoxItem(name, true, true);
             NodeLabelItem label = new NodeLabelItem("World:");
             NodeButtonItem fileSelecter = new NodeButtonItem("*Choose world*");
 

@@ -273,6 +273,7 @@ namespace VisualScriptingPlugin
             this.m_difficultyComboBox.Name = "m_difficultyComboBox";
             this.m_difficultyComboBox.Size = new System.Drawing.Size(282, 20);
             this.m_difficultyComboBox.TabIndex = 14;
+            this.m_difficultyComboBox.SelectedIndexChanged += this.m_difficultyComboBox_SelectedIndexChanged;
             // 
             // WindowCampaignProperties
             // 

@@ -32,6 +32,7 @@ namespace VisualScriptingPlugin
             miAddExistingCommonScript.Click += miAddExistingCommonScript_Click;
             miAddExistingObjectiveScript.Click += miAddExistingObjectiveScript_Click;
             miDeleteScript.Click += miDeleteScript_Click;
+            miRenameScript.Click += miRenameScript_Click;
         }
 
         /// <summary>
@@ -310,6 +311,35 @@ namespace VisualScriptingPlugin
                 }
                 treeView.SelectedNode.Remove();
             }
+        }
+
+        private void miRenameScript_Click(object sender, EventArgs e)
+        {
+            if (treeView.SelectedNode == null)
+                return;
+            var scriptType = (MyInteractionHandler.ScriptType)treeView.SelectedNode.Tag;
+            string scriptName = treeView.SelectedNode.Name;
+            WindowScriptCreator rename = new WindowScriptCreator { Text = "Rename " + scriptName };
+            rename.FileType = scriptType == MyInteractionHandler.ScriptType.Common ? ScenarioFileType.Script : ScenarioFileType.StateMachineScript;
+            if (rename.ShowDialog() != DialogResult.OK)
+                return;
+            if (MyInteractionHandler.Instance.IsScriptLoaded(rename.ScriptName))
+            {
+                MessageBox.Show("Item with the same name already exists.");
+                return;
+            }
+
+            // The script is saved under the new name beside its old file, which is removed, and
+            // loaded again from there; ScriptLoaded puts it back in the tree.
+            string filePath = MyInteractionHandler.Instance.GetScriptFilePath(scriptName);
+            string newFilePath = Path.Combine(Path.GetDirectoryName(filePath), rename.ScriptName + ".vs");
+            MyInteractionHandler.Instance.Switch(scriptName, scriptType);
+            if (!MyInteractionHandler.Instance.SaveScript(newFilePath))
+                return;
+            MyInteractionHandler.Instance.Close(scriptName);
+            File.Delete(filePath);
+            treeView.SelectedNode.Remove();
+            MyInteractionHandler.Instance.Load(newFilePath);
         }
 
         private void treeView_NodeMouseDown(object sender, RadTreeViewMouseEventArgs e)

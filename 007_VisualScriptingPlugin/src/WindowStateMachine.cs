@@ -117,8 +117,8 @@ namespace VisualScriptingPlugin
 							}
 							else
 							{
-								string modName = filePath.Replace(MyFileSystem.ModsPath + "\\", "");
-								modName = modName.Remove(modName.IndexOf('\\'));
+								string modName = filePath.Replace(MyFileSystem.ModsPath + Path.DirectorySeparatorChar, "");
+								modName = modName.Remove(modName.IndexOf(Path.DirectorySeparatorChar));
 								string modPath = Path.Combine(MyFileSystem.ModsPath, modName, node.ScriptFilePath);
 								string globalPath = Path.Combine(MyFileSystem.ContentPath, node.ScriptFilePath);
 

@@ -171,6 +171,30 @@ namespace VRage.Tests.VisualScripting
             return true;
         });
 
+        /// <summary>
+        /// The next file dialog, made by the code under test, gets the full path typed in and is
+        /// answered with Open (or Save) once this tick is over, so that a message it shows is answered
+        /// (as unexpected) too. The dialog is moved to the root folder first, since it refuses to
+        /// close in a folder that does not exist (its first folder can be one), and showing a folder
+        /// of images starts thumbnails that can hang its closing.
+        /// </summary>
+        public static void ExpectFile(string path) => m_answers.Enqueue(form =>
+        {
+            if (!(form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) is FileDialog dialog))
+                return false;
+            var view = typeof(FileDialog).GetField("mwfFileView", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+            view.GetType().GetMethod("ChangeDirectory", new[] { typeof(object), typeof(string) }).Invoke(view, new object[] { null, Path.GetPathRoot(path) });
+            ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog)).Text = path;
+            form.BeginInvoke((Action)(() => typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { null, EventArgs.Empty })));
+            return true;
+        });
+
+        /// <summary>
+        /// The next folder dialog is answered with OK and the folder.
+        /// </summary>
+        public static void ExpectFolder(string path) => Expect(form => form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(form) is FolderBrowserDialog,
+            form => typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form.GetType().GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form), path), DialogResult.OK);
+
         private static void Expect(Func<Form, bool> isIt, Action<Form> fill, DialogResult result)
         {
             m_answers.Enqueue(form =>

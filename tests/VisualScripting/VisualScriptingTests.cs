@@ -467,7 +467,7 @@ namespace VRage.Tests.VisualScripting
         /// <summary>
         /// Double-clicks the text item and types the text in the editing dialog.
         /// </summary>
-        private static void Edit(Graph.GraphControl graph, Graph.Items.NodeTextBoxItem item, string text)
+        internal static void Edit(Graph.GraphControl graph, Graph.Items.NodeTextBoxItem item, string text)
         {
             Ui.Expect<Graph.TextEditForm>(DialogResult.OK, dialog => dialog.InputText = text);
             Mouse.DoubleClick(graph, item);
@@ -476,7 +476,7 @@ namespace VRage.Tests.VisualScripting
         /// <summary>
         /// A scenario with a new common script, open in its editor.
         /// </summary>
-        private static WindowScriptEditor NewCommonScript(TestEditor editor, string name)
+        internal static WindowScriptEditor NewCommonScript(TestEditor editor, string name)
         {
             editor.StartPlugin();
             NewScenario(editor, name + "Scenario");
@@ -489,14 +489,14 @@ namespace VRage.Tests.VisualScripting
         /// <summary>
         /// Adds a node from the editor's right-click menu, opened at the point.
         /// </summary>
-        private static MyScriptNodeInteraction Add(WindowScriptEditor script, string menuItem, int x, int y)
+        internal static MyScriptNodeInteraction Add(WindowScriptEditor script, string menuItem, int x, int y)
         {
             Reflect.Set(script, "m_rightClickMousePosition", new System.Drawing.Point(x, y));
             Reflect.Field<RadMenuItem>(script, menuItem).PerformClick();
             return (MyScriptNodeInteraction)script.GraphControl.Nodes.Last().Tag;
         }
 
-        private static MyScriptNodeFunctionInteraction AddFunction(WindowScriptEditor script, string method, int x, int y)
+        internal static MyScriptNodeFunctionInteraction AddFunction(WindowScriptEditor script, string method, int x, int y)
         {
             Reflect.Set(script, "m_rightClickMousePosition", new System.Drawing.Point(x, y));
             Reflect.Field<RadMenuItem>(script, "addFunctionNode").PerformClick();
@@ -514,16 +514,16 @@ namespace VRage.Tests.VisualScripting
         private static readonly string[] MenuNodes = { "addVariableNode", "addArithmeticNode", "addBranchingNode", "addSwitchNode", "AddForLoopNode", "addOutputNode",
             "addVariableSetterNode", "addVariableGetterNode", "addConstantNode", "addAnd", "addOr", "addNot", "addXor", "addNand", "addNor", "addCommentNode" };
 
-        private static System.Collections.Generic.IEnumerable<T> Nodes<T>(Graph.GraphControl graph) => graph.Nodes.Select(node => node.Tag).OfType<T>();
+        internal static System.Collections.Generic.IEnumerable<T> Nodes<T>(Graph.GraphControl graph) => graph.Nodes.Select(node => node.Tag).OfType<T>();
 
-        private static RadTreeView Tree(WindowScriptsExplorer explorer) => Reflect.Field<RadTreeView>(explorer, "treeView");
+        internal static RadTreeView Tree(WindowScriptsExplorer explorer) => Reflect.Field<RadTreeView>(explorer, "treeView");
 
-        private static void DoubleClick(RadTreeView tree, RadTreeNode node)
+        internal static void DoubleClick(RadTreeView tree, RadTreeNode node)
         {
             typeof(TreeView).GetMethod("OnNodeMouseDoubleClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) });
         }
 
-        private static void CreateScript(WindowScriptsExplorer explorer, string menuItem, string name)
+        internal static void CreateScript(WindowScriptsExplorer explorer, string menuItem, string name)
         {
             Ui.Expect<WindowScriptCreator>(DialogResult.OK, dialog =>
             {
@@ -536,13 +536,13 @@ namespace VRage.Tests.VisualScripting
         /// <summary>
         /// What the Open button does once its file dialog has given the scenario file.
         /// </summary>
-        private static void OpenScenario(global::VisualScriptingPlugin.VisualScriptingPlugin plugin, string file)
+        internal static void OpenScenario(global::VisualScriptingPlugin.VisualScriptingPlugin plugin, string file)
         {
             typeof(global::VisualScriptingPlugin.VisualScriptingPlugin).GetMethod("CloseAll", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(plugin, null);
             typeof(global::VisualScriptingPlugin.VisualScriptingPlugin).GetMethod("OpenScenario", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(string) }, null).Invoke(plugin, new object[] { file });
         }
 
-        private static void NewScenario(TestEditor editor, string name)
+        internal static void NewScenario(TestEditor editor, string name)
         {
             Ui.Expect<WindowNewScenario>(DialogResult.OK, dialog =>
             {

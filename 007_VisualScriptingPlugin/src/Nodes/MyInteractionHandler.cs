@@ -1444,6 +1444,7 @@ namespace VisualScriptingPlugin.Nodes
             // copy over loading screen
             string imgExt = Path.GetExtension(loadingImage);
             string imgDestPath = Path.Combine(directory, "Screens", missionName + imgExt);
+            MyFileSystem.EnsureDirectoryExists(Path.GetDirectoryName(imgDestPath));
             // File.Copy without overwrite throws if a screen with this mission name already
             // exists, leaving the world folder copied already.
             File.Copy(loadingImage, imgDestPath);

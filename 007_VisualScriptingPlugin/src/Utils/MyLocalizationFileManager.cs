@@ -297,7 +297,7 @@ namespace VisualScriptingPlugin.Utils
 				tfp.TextFieldType = FieldType.Delimited;
 				tfp.SetDelimiters(",");
 				string[] fields = tfp.ReadFields();
-				if (fields.Length != 2 || fields[0] != CSV_MAGIC)
+				if (fields[0] != CSV_MAGIC)
 				{
 					return false;
 				}

@@ -47,7 +47,7 @@ namespace VRage.ObjectBuilders
             }
             catch (Exception e)
             {
-                MyLog.Default.WriteLine("Error: " + path + " failed to serialize: " + e);
+                MyLog.Default?.WriteLine("Error: " + path + " failed to serialize: " + e);
                 return false;
             }
         }
@@ -68,7 +68,7 @@ namespace VRage.ObjectBuilders
             }
             catch (Exception e)
             {
-                MyLog.Default.WriteLine("Error: object builder failed to serialize: " + e);
+                MyLog.Default?.WriteLine("Error: object builder failed to serialize: " + e);
                 return false;
             }
         }
@@ -108,7 +108,7 @@ namespace VRage.ObjectBuilders
             }
             catch (Exception e)
             {
-                MyLog.Default.WriteLine("Error: object builder of type " + builderType.Name + " failed to deserialize: " + e.Message);
+                MyLog.Default?.WriteLine("Error: object builder of type " + builderType.Name + " failed to deserialize: " + e.Message);
                 return false;
             }
         }

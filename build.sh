@@ -9,16 +9,24 @@ fi
 dotnet build VRageTools.sln -nologo -v q
 packages=$(dotnet nuget locals global-packages --list | sed 's/^global-packages: //')
 set +e
-# OpenCV's native library (texture packing) loads GTK 3 and Mono's WinForms loads GTK 2, which can't share a
-# process, so the texture packing tests run in a process of their own.
+# Each part's tests run in a process of their own, as each program does: windows, timers and background work that
+# one part's tests leave behind can't stall another's, and OpenCV's native library (texture packing) loads GTK 3,
+# which can't share a process with Mono WinForms' GTK 2.
+# The runner runs beside the tests and without an AppDomain of its own: Mono's unloading of the tests' domain can
+# hang on the finalizers of windows.
+cp "$packages/xunit.runner.console/2.9.3/tools/net48/"* tests/bin/Debug/
 status=0
+parts=0
 rm -f tests/bin/results.txt
-for filter in -nonamespace -namespace; do
-    timeout 1800 xvfb-run -a mono "$packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe" tests/bin/Debug/VRage.Tests.dll \
-        -noshadow $filter VRage.Tests.TexturePacking | tee -a tests/bin/results.txt
+for folder in tests/*/; do
+    part=$(basename "$folder")
+    [ "$part" = bin ] || [ "$part" = obj ] && continue
+    parts=$((parts + 1))
+    timeout 1800 xvfb-run -a mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/VRage.Tests.dll \
+        -noshadow -noappdomain -namespace "VRage.Tests.$part" | tee -a tests/bin/results.txt
     [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
 done
-awk '/Total: [0-9]+, Errors/ { gsub(",", ""); total += $3; errors += $5; failed += $7; skipped += $9; runs++ }
-    END { if (runs < 2) { print "0 passed, 1 failed (a test run ended without its summary)"; exit 1 }
+awk -v parts="$parts" '/Total: [0-9]+, Errors/ { gsub(",", ""); total += $3; errors += $5; failed += $7; skipped += $9; runs++ }
+    END { if (runs < parts) { print total - errors - failed - skipped " passed, " errors + failed + 1 " failed (a test run ended without its summary)"; exit 1 }
           print total - errors - failed - skipped " passed, " errors + failed " failed, " skipped " skipped" }' tests/bin/results.txt || status=1
 exit $status

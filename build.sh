@@ -22,11 +22,12 @@ for folder in tests/*/; do
     part=$(basename "$folder")
     [ "$part" = bin ] || [ "$part" = obj ] && continue
     parts=$((parts + 1))
+    # The summary decides: Mono's finalizers of GDI+ objects can still throw while the process ends after it.
     timeout 1800 xvfb-run -a mono tests/bin/Debug/xunit.console.exe tests/bin/Debug/VRage.Tests.dll \
         -noshadow -noappdomain -namespace "VRage.Tests.$part" | tee -a tests/bin/results.txt
-    [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
 done
 awk -v parts="$parts" '/Total: [0-9]+, Errors/ { gsub(",", ""); total += $3; errors += $5; failed += $7; skipped += $9; runs++ }
     END { if (runs < parts) { print total - errors - failed - skipped " passed, " errors + failed + 1 " failed (a test run ended without its summary)"; exit 1 }
-          print total - errors - failed - skipped " passed, " errors + failed " failed, " skipped " skipped" }' tests/bin/results.txt || status=1
+          print total - errors - failed - skipped " passed, " errors + failed " failed, " skipped " skipped"
+          if (errors + failed > 0) exit 1 }' tests/bin/results.txt || status=1
 exit $status

@@ -392,6 +392,35 @@ namespace VRage.Tests.AnimationController
         }
 
         [Fact]
+        public void PasteIntoAnotherMachineLeavesTheSourceAlone()
+        {
+            using (var host = new AcHost())
+            {
+                var wnd = host.SmWindow;
+                var graph = AcHost.Get<GraphControl>(wnd, "graphControlStateMachine");
+                var stateMachines = AcHost.Get<ListBox>(wnd, "lstStateMachines");
+                AcHost.Click(wnd, "btnAddStateMachine");
+                AcHost.Click(wnd, "btnAddState");
+                AcHost.Click(wnd, "btnAddState");
+                graph.Connect(GuiNode(graph, "State1").Items.First(), GuiNode(graph, "State2").Items.First());
+                AcHost.Click(wnd, "btnAddStateMachine");
+                AcHost.Click(wnd, "btnAddState");
+                var source = host.Plugin.DataLayer.Controller.StateMachines[0];
+                var target = host.Plugin.DataLayer.Controller.StateMachines[1];
+
+                stateMachines.SelectedIndex = 0;
+                graph.FocusElement = GuiNode(graph, "State1");
+                AcHost.Call(wnd, "graphControlStateMachine_KeyDown", graph, new KeyEventArgs(Keys.Control | Keys.C));
+                stateMachines.SelectedIndex = 1;
+                AcHost.Call(wnd, "graphControlStateMachine_KeyDown", graph, new KeyEventArgs(Keys.Control | Keys.V));
+
+                Assert.Equal(new[] { "State1", "State1_1" }, target.Nodes.Select(x => x.Name));
+                Assert.Equal(new[] { "State1", "State2" }, source.Nodes.Select(x => x.Name));
+                Assert.Equal(new[] { "State1>State2" }, source.Transitions.Select(x => x.From + ">" + x.To));
+            }
+        }
+
+        [Fact]
         public void ForeignClipboardTextPastesNothing()
         {
             using (var host = new AcHost())

@@ -83,19 +83,9 @@ namespace AnimationControllerPlugin.Utils
             //temporary AnimationController
             MyObjectBuilder_AnimationControllerDefinition tempAcDefinition = new MyObjectBuilder_AnimationControllerDefinition();
             tempAcDefinition.Id = animationControllerDefinition.Id;
-            // The array keeps the original length: slot 0 holds the pasted machine and the rest
-            // are filled from the other machines, skipping the target. If the target is not in the
-            // list, the last other machine has no slot.
-            tempAcDefinition.StateMachines = new MyObjectBuilder_AnimationSM[animationControllerDefinition.StateMachines.Length];
-            tempAcDefinition.StateMachines[0] = pasteStateMachine;
-            int indexAc = 1;
-            foreach (var sm in animationControllerDefinition.StateMachines)
-            {
-                if (sm == targetStateMachine)
-                    continue;
-                tempAcDefinition.StateMachines[indexAc] = sm;
-                indexAc++;
-            }
+            // The pasted machine alone: it carries the source machine's name, so a rename must not
+            // reach the source or any other machine.
+            tempAcDefinition.StateMachines = new MyObjectBuilder_AnimationSM[] { pasteStateMachine };
 
             // The interactions are built against this temporary controller, so renaming a pasted
             // node is resolved against the pasted machine in place of the target.

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Net;
 using System.Net.Mail;
@@ -9,13 +10,14 @@ namespace VRage.RemoteClient
 {
     /// <summary>
     /// One tab per connection, each holding a RemoteClientControl; closing a tab disconnects it.
-    /// Alerts are mailed where an SMTP host is set, at most once per AntispamDelay minutes.
+    /// Alerts are mailed where an SMTP host is set, each rule on each server at most once per
+    /// AntispamDelay minutes.
     /// </summary>
     public class MainForm : Form
     {
         private readonly TabControl m_tabs = new TabControl { Dock = DockStyle.Fill };
         private readonly ToolStripStatusLabel m_status = new ToolStripStatusLabel();
-        private DateTime m_lastMail = DateTime.MinValue;
+        private readonly Dictionary<Tuple<string, NotificationSettings>, DateTime> m_lastMails = new Dictionary<Tuple<string, NotificationSettings>, DateTime>();
 
         public MainForm()
         {
@@ -88,9 +90,11 @@ namespace VRage.RemoteClient
                 .Replace(RemoteClientConfiguration.NOTIFICATION_CONDITION_VALUE, settings.Value.ToString())
                 .Replace(RemoteClientConfiguration.ACTUAL_AVERAGE_VALUE, e.ActualAverageValue.ToString("0.##"));
             m_status.Text = string.Format("{0}: {1} is {2} {3}", e.ServerName, settings.Name, settings.Condition.ToString().ToLowerInvariant(), settings.Value);
-            if (string.IsNullOrEmpty(config.SmtpHost) || DateTime.UtcNow - m_lastMail < TimeSpan.FromMinutes(config.AntispamDelay))
+            var rule = Tuple.Create(e.ServerName, settings);
+            DateTime lastMail;
+            if (string.IsNullOrEmpty(config.SmtpHost) || m_lastMails.TryGetValue(rule, out lastMail) && DateTime.UtcNow - lastMail < TimeSpan.FromMinutes(config.AntispamDelay))
                 return;
-            m_lastMail = DateTime.UtcNow;
+            m_lastMails[rule] = DateTime.UtcNow;
             try
             {
                 using (var smtp = new SmtpClient(config.SmtpHost, config.SmtpPort > 0 ? config.SmtpPort : 25) { EnableSsl = config.SmtpEnableSsl })

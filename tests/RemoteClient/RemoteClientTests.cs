@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using System.Windows.Forms.DataVisualization.Charting;
 using RestSharp;
@@ -63,6 +67,88 @@ namespace VRage.Tests.RemoteClient
                 StandIn.Until(() => alert != null);
                 Assert.Equal("Stand-in World", alert.Value.WorldName);
                 Assert.True(server.Field<Chart>("chartHealth").Series["CPU Load"].Points.Count > 4);
+            }
+        }
+
+        [Fact]
+        public void EachFiringRuleIsMailedOncePerDelay()
+        {
+            // A small SMTP listener that keeps what each DATA carries; its thread ends with the process.
+            var sink = new TcpListener(IPAddress.Loopback, 0);
+            sink.Start();
+            var mails = new List<string>();
+            new Thread(() =>
+            {
+                while (true)
+                    using (var connection = sink.AcceptTcpClient())
+                    using (var reader = new StreamReader(connection.GetStream()))
+                    using (var writer = new StreamWriter(connection.GetStream()) { AutoFlush = true, NewLine = "\r\n" })
+                    {
+                        writer.WriteLine("220 sink");
+                        for (string line; (line = reader.ReadLine()) != null && !line.StartsWith("QUIT");)
+                        {
+                            if (line.StartsWith("DATA"))
+                            {
+                                writer.WriteLine("354 go on");
+                                var mail = "";
+                                for (string data; (data = reader.ReadLine()) != ".";)
+                                    mail += data + "\n";
+                                lock (mails) mails.Add(mail);
+                            }
+                            writer.WriteLine("250 ok");
+                        }
+                        writer.WriteLine("221 bye");
+                    }
+            }) { IsBackground = true }.Start();
+
+            var config = RemoteClientConfiguration.Instance;
+            config.SmtpHost = "127.0.0.1";
+            config.SmtpPort = ((IPEndPoint)sink.LocalEndpoint).Port;
+            config.AntispamDelay = 1;
+            config.EmailFromAddress = "client@localhost";
+            config.EmailToAddress = "admin@localhost";
+            config.NotificationEmailBody = "{NotificationName} on {ServerName} in {WorldName}: {NotificationCondition} {NotificationValue}, now {ActualValue}";
+            config.Notifications = new List<NotificationSettings>
+            {
+                new NotificationSettings { Name = "Busy", Key = "CPU Load", Value = -1, Condition = NotificationSettings.Conditions.Above },
+                new NotificationSettings { Name = "Crowd", Key = "Players", Value = 2, Condition = NotificationSettings.Conditions.Above },
+            };
+            using (var server = new StandIn())
+            using (var form = new VRage.RemoteClient.MainForm())
+            {
+                config.Profiles.Add(server.Profile);
+                try
+                {
+                    // The connect dialog opens as the window is shown: the profile is chosen there and connected.
+                    var pick = new System.Windows.Forms.Timer { Interval = 50 };
+                    pick.Tick += (s, e) =>
+                    {
+                        var dialog = Application.OpenForms.OfType<VRage.RemoteClient.ConnectForm>().FirstOrDefault();
+                        if (dialog == null)
+                            return;
+                        pick.Stop();
+                        var profiles = (Telerik.WinControls.UI.RadListControl)typeof(VRage.RemoteClient.ConnectForm).GetField("rlProfiles", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog);
+                        profiles.SelectedIndex = profiles.Items.Count - 1;
+                        ((Button)typeof(VRage.RemoteClient.ConnectForm).GetField("btnConnect", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).PerformClick();
+                    };
+                    pick.Start();
+                    form.Show();
+                    StandIn.Until(() => form.Controls.OfType<TabControl>().Single().TabPages.Count == 1);
+                    server.Control = (RemoteClientControl)form.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
+                    server.Field<System.Windows.Forms.Timer>("timerDataUpdate").Interval = 100;
+                    int fired = 0;
+                    server.Control.NotificationFired += (s, e) => fired++;
+                    StandIn.Until(() => fired > 20);
+
+                    Assert.Equal(2, mails.Count);
+                    Assert.Contains(mails, m => m.Contains("Subject: Alert: Busy on Stand-in Server") && m.Contains("Busy on Stand-in Server in Stand-in World: above -1, now "));
+                    Assert.Contains(mails, m => m.Contains("Subject: Alert: Crowd on Stand-in Server") && m.Contains("Crowd on Stand-in Server in Stand-in World: above 2, now 5"));
+                }
+                finally
+                {
+                    form.Close();
+                    config.Profiles.Remove(server.Profile);
+                }
             }
         }
 

@@ -133,8 +133,9 @@ namespace VRage.Tests.RemoteClient
                     };
                     pick.Start();
                     form.Show();
-                    StandIn.Until(() => form.Controls.OfType<TabControl>().Single().TabPages.Count == 1);
-                    server.Control = (RemoteClientControl)form.Controls.OfType<TabControl>().Single().TabPages[0].Controls[0];
+                    var tabs = form.Controls.OfType<TabControl>().Single();
+                    StandIn.Until(() => tabs.TabPages.Count == 1);
+                    server.Control = (RemoteClientControl)tabs.TabPages[0].Controls[0];
                     server.Field<System.Windows.Forms.Timer>("timerDataUpdate").Interval = 100;
                     int fired = 0;
                     server.Control.NotificationFired += (s, e) => fired++;

@@ -28,9 +28,9 @@ namespace AnimationControllerPlugin
         {
             try
             {
-                // Cleared first so the duplicate check below only counts definitions from this
+                // Collected in a local so the duplicate check below only counts definitions from this
                 // file.
-                Controller = null;
+                MyObjectBuilder_AnimationControllerDefinition found = null;
                 MyObjectBuilder_Definitions definitions;
                 MyObjectBuilderSerializer.DeserializeXML(filename, out definitions);
                 // Definitions of other types in the file are skipped; exactly one controller
@@ -40,13 +40,14 @@ namespace AnimationControllerPlugin
                     var def = batedef as MyObjectBuilder_AnimationControllerDefinition;
                     if (def != null)
                     {
-                        if (Controller != null)
+                        if (found != null)
                             throw new Exception("Animation controller currently does not support more than one controller in file.");
-                        Controller = def;
+                        found = def;
                     }
                 }
-                if (Controller == null)
+                if (found == null)
                     throw new Exception("File does not contain any animation controller definitions.");
+                Controller = found;
             }
             catch (Exception e)
             {

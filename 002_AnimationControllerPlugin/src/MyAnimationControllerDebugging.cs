@@ -127,7 +127,8 @@ namespace AnimationControllerPlugin
                 var treeAnimationEndPos = 0;
                 // A null GUI list means nothing is tinted here; the walk only logs the track nodes
                 // being played.
-                PropagateTreeNodeHighlight(layerName, currentNodeOB.AnimationTree, null, nodeData.AnimTreeHighlightSeq, ref treeAnimationEndPos);
+                if (nodeData.AnimTreeHighlightSeq != null)
+                    PropagateTreeNodeHighlight(layerName, currentNodeOB.AnimationTree, null, nodeData.AnimTreeHighlightSeq, ref treeAnimationEndPos);
                 m_lastLoggedNodeAddr[layerName] = deadAddr;
             }
         }
@@ -204,7 +205,7 @@ namespace AnimationControllerPlugin
                         // Such state node have been found - do the highlight
                         var rootAnimTreeNode = interTreeNodes.FirstOrDefault(x => x is MyAnimTreeNodeRootInteraction);
                         var animTreeHightlightSeqKey = 0;
-                        if (rootAnimTreeNode != null)
+                        if (rootAnimTreeNode != null && highlightedNode.AnimTreeHighlightSeq != null)
                             PropagateTreeNodeHighlight(highlightedStateNode.Key, rootAnimTreeNode.LinkToObjBuilder, interTreeNodes, highlightedNode.AnimTreeHighlightSeq, ref animTreeHightlightSeqKey);
                         return;
                     }

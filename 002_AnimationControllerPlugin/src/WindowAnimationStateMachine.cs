@@ -679,7 +679,10 @@ namespace AnimationControllerPlugin
 
             // Only a connection that was selected before removal is deleted from the data. Removal
             // of an unselected connection leaves the data untouched.
-            if (m_lastSelectedTransition != null)
+            MyStateTransitionInteraction removedTransition;
+            m_interAllVisibleTransitions.TryGetValue(new MyPairFromTo(e.From.Node.Title, e.To.Node.Title), out removedTransition);
+
+            if (m_lastSelectedTransition != null && removedTransition == m_lastSelectedTransition)
             {
                 // The data is kept so a following ConnectionAdded in the same drag can reuse it.
                 m_transitionBackupObjBuilder = m_lastSelectedTransition.LinkToObjBuilder;

@@ -603,7 +603,7 @@ namespace ModelBuilderPlugin
                 examineObjectPath = m_buildSessionsList.SelectedText;
             if (!string.IsNullOrEmpty(examineObjectPath))
             {
-                Process.Start(m_modelBuilderSettings.ToolSettings.FBXSceneTreeView, examineObjectPath);
+                Process.Start(m_modelBuilderSettings.ToolSettings.FBXSceneTreeView, "\"" + examineObjectPath + "\"");
             }
         }
 

@@ -597,7 +597,7 @@ namespace ModelViewerPlugin
 
                 // Reloading waits until the file can be opened with FileShare.None. While the
                 // writer still holds it, the flag stays set and the check repeats every frame.
-                if (m_needsRefresh && !IsFileLocked(new FileInfo(m_lastLoadedModel)))
+                if (m_needsRefresh && !string.IsNullOrEmpty(m_lastLoadedModel) && !IsFileLocked(new FileInfo(m_lastLoadedModel)))
                 {
                     LoadModel(m_lastLoadedModel, false);
                     m_needsRefresh = false;
@@ -728,8 +728,8 @@ namespace ModelViewerPlugin
             }
 
             var tagData = modelImporter.GetTagData();
-            // A model with no HavokCollisionGeometry entry makes this indexer throw.
-            var havokData = (byte[])tagData["HavokCollisionGeometry"];
+            // A model with no HavokCollisionGeometry entry leaves this null.
+            var havokData = tagData.ContainsKey("HavokCollisionGeometry") ? (byte[])tagData["HavokCollisionGeometry"] : null;
         }
 
         public void LoadModel(string modelPath, bool resetSpectator = true)

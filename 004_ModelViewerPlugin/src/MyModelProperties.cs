@@ -122,11 +122,10 @@ namespace ModelViewerPlugin
             foreach (PropertyInfo prop in this.GetType().GetProperties())
             {
                 object value = prop.GetValue(this);
-                // This reads the attribute on the class itself, not on prop, so every property
-                // gets the same result. The class carries no Browsable attribute, so the lookup
-                // returns null and no property is exported.
-                var browseAttr = System.Attribute.GetCustomAttribute(typeof(MyModelProperties), typeof(BrowsableAttribute)) as BrowsableAttribute;
-                if (browseAttr != null && browseAttr.Browsable && value != null)
+                // This reads the attribute on each property. A property without a Browsable
+                // attribute counts as browsable; Browsable(false) properties are not exported.
+                var browseAttr = System.Attribute.GetCustomAttribute(prop, typeof(BrowsableAttribute)) as BrowsableAttribute;
+                if ((browseAttr == null || browseAttr.Browsable) && value != null)
                 {
                     MyModelParameter modelParam = modelParams.Find(x => x.Name == prop.Name);
                     if (modelParam == null)

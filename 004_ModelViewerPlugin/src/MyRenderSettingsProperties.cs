@@ -53,7 +53,7 @@ namespace ModelViewerPlugin
 
         /// <summary>
         /// No attributes on this property, so the grid shows it under its raw name. It is read in
-        /// the constructor but never written back by Update.
+        /// the constructor and written back by Update.
         /// </summary>
         public bool DisplayParticleShadowsWithDebug { get; set; }
 
@@ -153,6 +153,8 @@ namespace ModelViewerPlugin
         {
             m_renderSettings.EnableShadows = EnableShadows;
             m_renderSettings.DebugRenderClipmapCells = DebugRenderClipmapCells;
+            m_renderSettings.DisplayShadowSplitsWithDebug = DisplayShadowsWithDebug;
+            m_renderSettings.DisplayParticleShadowSplitsWithDebug = DisplayParticleShadowsWithDebug;
             m_renderSettings.Wireframe = Wireframe;
             m_renderSettings.DisplayDepth = DisplayDepth;
             m_renderSettings.DisplayGbufferColor = DisplayGbufferColor;

@@ -172,7 +172,7 @@ namespace ModelViewerPlugin
 
         /// <summary>
         /// Must be set before BackgroundTexture is assigned, because that setter uses it as a
-        /// prefix. While it is null, a non-empty path to a file that does not exist throws.
+        /// prefix. While it is null, a non-empty path to a file that does not exist is rejected.
         /// </summary>
         string m_contentPath;
         /// <summary>
@@ -210,7 +210,7 @@ namespace ModelViewerPlugin
                 }
                 // The value is accepted if it is empty, names an existing file, or starts with the
                 // content path. Anything else shows a prompt and keeps the old value.
-                if (backgroundValue != string.Empty && !File.Exists(backgroundValue) && !backgroundValue.StartsWith(m_contentPath))
+                if (backgroundValue != string.Empty && !File.Exists(backgroundValue) && (m_contentPath == null || !backgroundValue.StartsWith(m_contentPath)))
                 {
                     System.Windows.Forms.MessageBox.Show("Please select texture from game content path or leave empty.");
                     return;

@@ -18,6 +18,7 @@ namespace TestingTool
         string m_case;
         string m_sessionPath;
         DateTime m_addTestStartedTimeStamp;
+        bool m_gameLaunched;
 
         public AddTest()
         {
@@ -246,6 +247,7 @@ namespace TestingTool
             Utils.ProcessDedicated.OutputDataReceived += new DataReceivedEventHandler(ProcessDedicatedOutput);
             Utils.ProcessDedicated.ErrorDataReceived += new DataReceivedEventHandler(ProcessDedicatedOutputError);
             Utils.ProcessDedicated.BeginOutputReadLine();
+            Utils.ProcessDedicated.BeginErrorReadLine();
 
             Task writeInputTask = new Task(Utils.WriteInputTask);
             writeInputTask.Start();
@@ -270,11 +272,12 @@ namespace TestingTool
             {
                 Invoke(new MethodInvoker(() => m_parent.WriteLineToDedicatedTextBox(e.Data.ToString())));
                 Console.WriteLine(e.Data.ToString());
-                if (e.Data.Contains("Game ready"))
+                if (e.Data.Contains("Game ready") && !m_gameLaunched)
                 {
-                    // Starts the game from this output thread, not the UI thread, and does so each
-                    // time a line contains "Game ready".
-                    RunGame(m_sessionPath);
+                    // Starts the game once, on the UI thread, the first time a line contains
+                    // "Game ready".
+                    m_gameLaunched = true;
+                    BeginInvoke(new MethodInvoker(() => RunGame(m_sessionPath)));
                 }
             }
         }

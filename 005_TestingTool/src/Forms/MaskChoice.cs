@@ -57,7 +57,10 @@ namespace TestingTool.Forms {
 			Bitmap image;
 
 			using (FileStream iSource = new FileStream(filename, FileMode.Open, FileAccess.Read)) {
-				image = (Bitmap)System.Drawing.Image.FromStream(iSource);
+				MemoryStream iCopy = new MemoryStream();
+				iSource.CopyTo(iCopy);
+				iCopy.Position = 0;
+				image = (Bitmap)System.Drawing.Image.FromStream(iCopy);
 			}
 
 			Color[,] cols = Utils.BitMapToColorArray(image);

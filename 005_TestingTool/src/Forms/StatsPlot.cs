@@ -39,12 +39,13 @@ namespace TestingTool.Forms
             InitializeComponent();
             CasePath = casePath;
             // Does nothing when either stats file is missing, leaving the lists null, so
-            // navigation buttons would then throw.
+            // navigation buttons then do nothing.
             InitStats();
         }
 
         private void PreviousStatButton_Click(object sender, EventArgs e)
         {
+            if (m_headers == null) return;
             m_currentStat--;
 
             if (m_currentStat <= -1) {
@@ -56,6 +57,7 @@ namespace TestingTool.Forms
 
         private void NextStatButton_Click(object sender, EventArgs e)
         {
+            if (m_headers == null) return;
             m_currentStat++;
 
             if (m_currentStat >= m_headers.Length) {

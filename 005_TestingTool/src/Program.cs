@@ -31,10 +31,10 @@ namespace TestingTool
                 else if (args.Contains("SyncRendering=true")) 
                 { Utils.SynchronizedRendering = true; index.Remove(indexSR); }
                 // The directory is taken only when at least two unflagged arguments remain. For
-                // example, ["Dir", "App"] sets GameDir only, and ["Dir", "App", "X"] sets both.
+                // example, ["Dir", "App"] sets both GameDir and GameAppName.
                 if (index.Count > 1)    // Dir has been found
                 { Properties.Settings.Default.GameDir = args[index[0]]; index.Remove(index[0]); }
-                if (index.Count > 1)    // App has been found
+                if (index.Count > 0)    // App has been found
                 { Properties.Settings.Default.GameAppName = args[index[0]]; }
             }
             #endregion

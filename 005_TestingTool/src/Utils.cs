@@ -397,13 +397,13 @@ namespace TestingTool
         {
             var imageIndex = 0;
             string newTestCase = GetNewTestResultPath(name);
-            // Copying only goes on while the reference file of the same index already exists; if
-            // it is missing, oldTestCase is null and File.Copy throws. New references must
-            // therefore be created elsewhere, for example by CopyScreenshots with isAddCase set.
+            // Copying goes on while last-run screenshots exist; when the reference file of the
+            // same index is missing, oldTestCase is null and the reference is created at its usual
+            // path.
             string oldTestCase = GetCurrentTestResultPath(name);
             while (newTestCase != null)
             {
-                File.Copy(newTestCase, oldTestCase, true);
+                File.Copy(newTestCase, oldTestCase ?? Path.Combine(TestCasesDir, name, Settings.Default.TestResultFilename + imageIndex + ".png"), true);
                 imageIndex++;
                 newTestCase = GetNewTestResultPath(name, imageIndex);
                 oldTestCase = GetCurrentTestResultPath(name, imageIndex);
@@ -571,9 +571,13 @@ namespace TestingTool
 
                             var index = matches[i];
                             // Each removal runs from just after the character before the opening
-                            // '<' up to the next "/>", plus the whitespace after it, so the next
-                            // element starts at the original indentation.
-                            var newIndex = textResult.IndexOf("/>", index) + 2;
+                            // '<' up to the "/>" closing its tag, plus the whitespace after it, so
+                            // the next element starts at the original indentation. Elements whose
+                            // tag is not self-closing are kept.
+                            var closeIndex = textResult.IndexOf('>', index + 1);
+                            if (closeIndex == -1 || textResult[closeIndex - 1] != '/')
+                                continue;
+                            var newIndex = closeIndex + 1;
 
                             while (textResult[newIndex] == '\r' || textResult[newIndex] == '\n' || textResult[newIndex] == ' ' || textResult[newIndex] == '\t')
                             {
@@ -604,10 +608,10 @@ namespace TestingTool
             {
 
                 var index = matches[i];
-                // Skips to the closing tag. It searches for the element name after the opening tag
-                // and adds its length plus one for the '>', then removes the following whitespace.
+                // Skips to the closing tag. It searches for the close tag after the opening tag
+                // and skips past it, then removes the following whitespace.
                 // Nested elements with the same name end the removal at the inner close tag.
-                var newIndex = result.IndexOf(value, index + length) + length + 1;
+                var newIndex = result.IndexOf("</" + value + ">", index + length) + length + 3;
                 while (result[newIndex] == '\r' || result[newIndex] == '\n' || result[newIndex] == ' ' || result[newIndex] == '\t')
                 {
                     newIndex++;
@@ -799,7 +803,7 @@ namespace TestingTool
             log.Append("\r\nInt Threshold: " + intThreshold);
             log.Append("\r\nDouble Threshold: " + doubleThreshold);
             log.Append("\r\nTags to compare: { " + tags.Aggregate((a, b) => a + ", " + b) + " }");
-            log.Append("\r\nTags to ignore: { " + ignoreTags.Aggregate((a, b) => a + ", " + b) + " }");
+            log.Append("\r\nTags to ignore: { " + string.Join(", ", ignoreTags) + " }");
 
 
             foreach (var tag in tags)
@@ -823,12 +827,12 @@ namespace TestingTool
 
                 var element1Enumerator = entities1.GetEnumerator();
                 var element2Enumerator = entities2.GetEnumerator();
-                // Entities are matched by EntityId using one shared forward enumerator over the
-                // second save. The second save must list matching entities in the same order; an
-                // entity that is absent from it uses up the rest of the second save, and every
-                // later entity then finds no match and is skipped without being reported.
+                // Entities are matched by EntityId by searching the second save from its start for
+                // each entity of the first save; an entity that is absent from it is skipped
+                // without being reported.
                 while (element1Enumerator.MoveNext())
                 {
+                    element2Enumerator = entities2.GetEnumerator();
                     var currentEntity1 = element1Enumerator.Current;
                     var currentID1 = currentEntity1.Descendants("EntityId").FirstOrDefault() != null ? currentEntity1.Descendants("EntityId").FirstOrDefault().Value : "";
                     string currentID2 = "";
@@ -1113,7 +1117,7 @@ namespace TestingTool
         {
             int intVal1, intVal2;
             // Integer parsing is tried first so that whole numbers use the integer tolerance.
-            // Anything else that parses as a number in the current culture uses the double
+            // Anything else that parses as a number in the invariant culture uses the double
             // tolerance, and all other values must match exactly. The integer difference can
             // overflow for values near the int range ends.
             if (int.TryParse(value1, out intVal1) && int.TryParse(value2, out intVal2))
@@ -1121,7 +1125,7 @@ namespace TestingTool
                 return Math.Abs(intVal1 - intVal2) <= intThreshold;
             }
             double doubleVal1, doubleVal2;
-            if (double.TryParse(value1, out doubleVal1) && double.TryParse(value2, out doubleVal2))
+            if (double.TryParse(value1, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleVal1) && double.TryParse(value2, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doubleVal2))
             {
                 return Math.Abs(doubleVal1 - doubleVal2) <= doubleThreshold;
             }

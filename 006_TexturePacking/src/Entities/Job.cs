@@ -354,9 +354,8 @@ namespace TexturePacking.Entities
 
         private string GetDefaultValue(string channel)
         {
-            // Uses the first stream of the channel, which may not be the one carrying a default
-            // value.
-            return this.textureConfiguration.Streams.Where(s => s.Channel == channel).ToList().First().DefaultValue;
+            // Uses the first stream of the channel that carries a default value, as the lookup does.
+            return this.textureConfiguration.Streams.Where(s => s.Channel == channel && s.DefaultValue != null).ToList().First().DefaultValue;
         }
 
         private void CheckSize(ref Mat stream, Size size, string channel)

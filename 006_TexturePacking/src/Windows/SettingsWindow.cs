@@ -137,14 +137,13 @@ namespace TexturePacking.Windows
             profile.AlphamaskIsLinear = cbAlphaMaskIsLinear.IsChecked == true;
             profile.DilationAlphamaskSuffix = tbDilationAlphaMask.Text;
             byte val;
-            byte.TryParse(tbDilationThreshold.Text, out val);
-            if (count >= 0)
+            if (byte.TryParse(tbDilationThreshold.Text, out val))
             {
                 profile.DilationThreshold = val;
             }
 
             int textureCount;
-            if (int.TryParse(tbBatchCount.Text, out textureCount))
+            if (int.TryParse(tbBatchCount.Text, out textureCount) && textureCount > 0)
             {
                 MySettingsProvider.Instance.Active.BatchCount = textureCount;
             }

@@ -333,12 +333,18 @@ namespace VisualScriptingPlugin.Nodes
                     HostWindow host;
 
                     WindowStateMachine sm = null;
-                    if (!m_stateMachinesWindows.TryGetValue(scriptName, out sm))
+                    if (!m_stateMachinesWindows.TryGetValue(scriptName, out sm) || sm.IsDisposed || sm.Parent == null)
                     {
+                        m_stateMachinesWindows.Remove(scriptName);
+                        sm = null;
                         MyObjectBuilder_ScriptSM smOb;
                         string filePath;
                         if (m_stateMachineInstances.TryGetValue(scriptName, out smOb) && m_stateMachines.TryGetValue(scriptName, out filePath))
                         {
+                            // Edits live only in the window, so a window built again reads what was last saved.
+                            MyObjectBuilder_VSFiles saved;
+                            if (MyObjectBuilderSerializer.DeserializeXML(filePath, out saved) && saved.StateMachine != null)
+                                m_stateMachineInstances[scriptName] = smOb = saved.StateMachine;
                             sm = new WindowStateMachine(scriptName);
                             sm.Deserialize(smOb, filePath);
 
@@ -1073,7 +1079,7 @@ namespace VisualScriptingPlugin.Nodes
                 BeforeEventRemoved((MyScriptNodeEventInteraction) interaction);
             else if (interaction == m_activeOutputNode)
                 m_activeOutputNode =
-                    m_activeList.FirstOrDefault(node => typeof(MyScriptNodeOutputInteraction) == node.GetType()) as MyScriptNodeOutputInteraction;
+                    m_activeList.FirstOrDefault(node => node != interaction && typeof(MyScriptNodeOutputInteraction) == node.GetType()) as MyScriptNodeOutputInteraction;
 
             return m_activeList.Remove(interaction);
         }

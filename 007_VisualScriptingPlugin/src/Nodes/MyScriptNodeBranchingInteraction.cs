@@ -206,7 +206,7 @@ namespace VisualScriptingPlugin.Nodes
 
         /// <summary>
         /// The Comparator and both sequence output IDs are mapped through idChangeMap. The sequence
-        /// input ID is copied unchanged.
+        /// input ID is mapped the same way.
         /// </summary>
         public override MyObjectBuilder_ScriptNode GetObjectBuilderCopy(int copyId, Dictionary<int, int> idChangeMap = null)
         {
@@ -215,7 +215,7 @@ namespace VisualScriptingPlugin.Nodes
             if (ob != null)
             {
                 ob.InputID = Copy(ObjectBuilder.InputID, idChangeMap);
-                ob.SequenceInputID = ObjectBuilder.SequenceInputID;
+                ob.SequenceInputID = Copy(ObjectBuilder.SequenceInputID, idChangeMap);
                 ob.SequenceTrueOutputID = Copy(ObjectBuilder.SequenceTrueOutputID, idChangeMap);
                 ob.SequnceFalseOutputID = Copy(ObjectBuilder.SequnceFalseOutputID, idChangeMap);
             }

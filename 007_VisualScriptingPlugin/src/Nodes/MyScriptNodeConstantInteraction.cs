@@ -428,6 +428,7 @@ namespace VisualScriptingPlugin.Nodes
                     // A by-ref parameter type's signature ends in one extra character that is cut
                     // off here so the plain type is stored.
                     ObjectBuilder.Type = ObjectBuilder.Type.Substring(0, ObjectBuilder.Type.Length - 1);
+                    type = type.GetElementType();
                 }
 
                 OnNodeTypeChanged(type);
@@ -436,6 +437,7 @@ namespace VisualScriptingPlugin.Nodes
             else if(ObjectBuilder.OutputIds.Ids.Count == 0)
             {
                 ObjectBuilder.Type = MyVisualScriptingProxy.Signature(typeof(int));
+                OnNodeTypeChanged(typeof(int));
                 m_typeDropDown.Enabled = true;
             }
         }

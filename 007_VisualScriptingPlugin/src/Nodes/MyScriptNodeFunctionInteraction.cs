@@ -53,7 +53,7 @@ namespace VisualScriptingPlugin.Nodes
 			base.InitVisuals(container);
 			Node.Tag = this;
 			Node.ShowTitle = false;
-			var attr = MethodInfo.GetCustomAttribute<VisualScriptingMiscData>();
+			var attr = MethodInfo?.GetCustomAttribute<VisualScriptingMiscData>();
 			if (attr != null)
 			{
 				var color = Color.FromArgb(attr.BackgroundColor);
@@ -798,15 +798,18 @@ namespace VisualScriptingPlugin.Nodes
 			}
 
 			// we're still not recovered using the usual methods, check if we're inside the active script interface
-			if (MethodInfo == null && MyInteractionHandler.Instance.ActiveScriptInterface != null)
+			if (MethodInfo == null && MyInteractionHandler.Instance.ActiveScriptInterface != null && !string.IsNullOrEmpty(ObjectBuilder.Type))
 			{
 				// Strips the interface's full name and the separator after it, and cuts the text
-				// from "(" on, leaving the bare method name. This assumes Type contains that name
-				// and a "(".
+				// from "(" on, leaving the bare method name. Signatures with no "(" after that
+				// separator are skipped.
 				var strippedSig = ObjectBuilder.Type.Replace(MyInteractionHandler.Instance.ActiveScriptInterface.FullName, "");
-				strippedSig = strippedSig.Remove(0, 1);
-				strippedSig = strippedSig.Remove(strippedSig.IndexOf('('));
-				MethodInfo = MyInteractionHandler.Instance.ActiveScriptInterface.GetMethod(strippedSig);
+				if (strippedSig.IndexOf('(') > 0)
+				{
+					strippedSig = strippedSig.Remove(0, 1);
+					strippedSig = strippedSig.Remove(strippedSig.IndexOf('('));
+					MethodInfo = MyInteractionHandler.Instance.ActiveScriptInterface.GetMethod(strippedSig);
+				}
 			}
 
 

@@ -127,9 +127,8 @@ namespace VisualScriptingPlugin.Nodes
             if (connection.From.Item != GetSequenceFlowItem())
             {
 
-                // The From item is cast to NodeButtonItem while the list holds labels, so the cast
-                // must succeed for the lookup to run.
-                int paramIndex = m_parameterItems.IndexOf((NodeButtonItem)connection.From.Item);
+                // The From item is looked up directly in the list of parameter labels.
+                int paramIndex = m_parameterItems.IndexOf(connection.From.Item);
 
                 MyScriptNodeInteraction otherNode = connection.To.Node.Tag as MyScriptNodeInteraction;
 

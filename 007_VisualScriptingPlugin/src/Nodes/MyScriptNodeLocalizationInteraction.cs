@@ -155,7 +155,7 @@ namespace VisualScriptingPlugin.Nodes
 
         /// <summary>
         /// Outgoing links go to ValueOutputs. Incoming links replace the ParameterInputs entry at
-        /// the input's index, and a disconnect overwrites it the same way.
+        /// the input's index, and a disconnect resets it to an empty identifier.
         /// </summary>
         public void WriteConnectionData(NodeConnection connection, bool reset)
         {
@@ -177,7 +177,7 @@ namespace VisualScriptingPlugin.Nodes
                     OriginType = MyVisualScriptingProxy.Signature(typeof(String))
                 };
 
-                ObjectBuilder.ParameterInputs[boxIndex] = msbIdentifier;
+                ObjectBuilder.ParameterInputs[boxIndex] = reset ? new MyVariableIdentifier() : msbIdentifier;
             }
         }
 

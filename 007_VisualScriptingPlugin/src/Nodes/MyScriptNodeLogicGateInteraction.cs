@@ -87,6 +87,8 @@ namespace VisualScriptingPlugin.Nodes
                     Node.RemoveItem(m_inputItems[i]);
                     m_inputItems.RemoveAt(i);
                 }
+                else
+                    break;
             }
         }
 

@@ -41,9 +41,9 @@ namespace VisualScriptingPlugin.Nodes
 
             Node.Title = "New List";
             Node.ShowTitle = true;
-            // Entry text is checked against the list type by this validator before it is written
+            // Entry text is checked against the entry type by this validator before it is written
             // back.
-            m_validator.Configure(m_listType);
+            m_validator.Configure(m_entryType);
             
             m_typeItem = new NodeLabelItem($"Type: {MyVisualScriptingProxy.ReadableName(m_entryType)}", false, true);
             Node.AddItem(m_typeItem);

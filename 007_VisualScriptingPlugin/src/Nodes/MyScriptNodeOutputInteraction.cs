@@ -54,14 +54,15 @@ namespace VisualScriptingPlugin.Nodes
             Node.BackgroundBrush = new SolidBrush(Color.Yellow);
 
             Node.AddItem(m_sequenceLabel = new NodeLabelItem("", true, false));
-            // Parameter buttons built from saved data get no double-click handler, so only
-            // parameters added in this session can be removed by double-click.
+            // Parameter buttons built from saved data get the same double-click handler, so
+            // saved parameters can be removed by double-click too.
             foreach (MyInputParameterSerializationData inputData in ObjectBuilder.Inputs)
             {
                 Type type = MyVisualScriptingProxy.GetType(inputData.Type);
                 NodeButtonItem paramButton = new NodeButtonItem(MyVisualScriptingProxy.ReadableName(type) + " " + inputData.Name, true, false);
                 
                 m_itemsToTypesAndNames.Add(paramButton, new Tuple<Type, string>(type, inputData.Name));
+                paramButton.DoubleClicked += ParamOnDoubleClicked;
                 Node.AddItem(paramButton);
             }
 

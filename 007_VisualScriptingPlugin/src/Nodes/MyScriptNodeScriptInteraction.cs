@@ -181,9 +181,9 @@ namespace VisualScriptingPlugin.Nodes
                     }
                     else
                     {
-                        // This picks the saved entry by the row index, not by name, so it depends
-                        // on the saved Inputs being in the same order as the entry node outputs.
-                        m_inputNamesToData[inputNameList[i]] = ObjectBuilder.Inputs[i];
+                        // This picks the saved entry by name, so the saved Inputs order does not
+                        // need to match the entry node outputs.
+                        m_inputNamesToData[inputNameList[i]] = ObjectBuilder.Inputs.First(param => param.Name == inputNameList[i]);
                     }
                 }
 
@@ -204,10 +204,10 @@ namespace VisualScriptingPlugin.Nodes
                     }
                     else
                     {
-                        // As with inputs, the saved entry is taken by index, which assumes the
-                        // saved Outputs order matches the exit node inputs. A duplicate output
+                        // As with inputs, the saved entry is taken by name, so the saved Outputs
+                        // order need not match the exit node inputs. A duplicate output
                         // name makes Add throw.
-                        m_outputNamesToData.Add(outputNameList[i], ObjectBuilder.Outputs[i]);
+                        m_outputNamesToData.Add(outputNameList[i], ObjectBuilder.Outputs.First(param => param.Name == outputNameList[i]));
                     }
                 }
 

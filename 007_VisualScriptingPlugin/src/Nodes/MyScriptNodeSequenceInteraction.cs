@@ -184,9 +184,12 @@ namespace VisualScriptingPlugin.Nodes
             var copy = base.GetObjectBuilderCopy(copyId, idChangeMap) as MyObjectBuilder_SequenceScriptNode;
             if (copy != null)
             {
-                // SequenceInput is copied unmapped, unlike the step outputs, which are remapped
-                // through idChangeMap.
-                copy.SequenceInput = ObjectBuilder.SequenceInput;
+                // SequenceInput is remapped through idChangeMap when its node was copied too, like
+                // the step outputs.
+                int mappedInput;
+                copy.SequenceInput = idChangeMap != null && idChangeMap.TryGetValue(ObjectBuilder.SequenceInput, out mappedInput)
+                    ? mappedInput
+                    : ObjectBuilder.SequenceInput;
                 Copy(ObjectBuilder.SequenceOutputs, copy.SequenceOutputs, idChangeMap);
             }
 

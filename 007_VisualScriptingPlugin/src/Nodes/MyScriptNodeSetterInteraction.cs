@@ -185,12 +185,12 @@ namespace VisualScriptingPlugin.Nodes
 
             var oldInteraction = m_boundVariableInteraction;
 
-            // A negative index clears the binding. Execution continues, so the Items lookup below
-            // is reached with that negative index.
+            // A negative index clears the binding, and nothing further is looked up.
             if (args.Index < 0)
             {
                 m_boundVariableInteraction = null;
                 ObjectBuilder.VariableName = string.Empty;
+                return;
             }
 
             if (m_variableNameBox.Items == null)
@@ -298,7 +298,7 @@ namespace VisualScriptingPlugin.Nodes
                 return;
             }
 
-            var oldType = node.GetOutputType(m_valueLabel.Input);
+            var oldType = node.GetOutputType(m_valueLabel.Input.Connectors.First().From);
 
             // Breaks the value connection when the source's output type can no longer be assigned
             // to the variable's new type. The object builder is reset first, so the disconnect
@@ -363,9 +363,9 @@ namespace VisualScriptingPlugin.Nodes
 
         public override string GetParamNameFromConnection(NodeConnection connection)
         {
-            // After SwitchValueBoxToLabel, value connections end on m_valueLabel, so this returns
-            // null for them.
-            if (connection.To.Node == Node && connection.To.Item == m_valueBox)
+            // After SwitchValueBoxToLabel, value connections end on m_valueLabel, so both items
+            // are named here.
+            if (connection.To.Node == Node && (connection.To.Item == m_valueBox || connection.To.Item == m_valueLabel))
             {
                 return "Value";
             }

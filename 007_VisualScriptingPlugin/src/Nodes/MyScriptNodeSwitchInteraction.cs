@@ -156,6 +156,11 @@ namespace VisualScriptingPlugin.Nodes
                 return;
             }
             var item = CreateOptionItem();
+            ObjectBuilder.Options.Add(new MyObjectBuilder_SwitchScriptNode.OptionData()
+            {
+                Option = string.Empty,
+                SequenceOutput = -1
+            });
             // Inserts after the two input rows and the existing options, so "+" stays last; with 3
             // options the new one lands at index 4.
             Node.InsertItem(2 + m_optionItems.Count - 1, item);
@@ -167,29 +172,21 @@ namespace VisualScriptingPlugin.Nodes
                 return;
 
             // Rejects a choice already used by another option, keeping options unique.
-            if (ObjectBuilder.Options.Any(optionData => optionData.Option == senderItem.Items[args.Index]))
+            if (args.Index != 0 && ObjectBuilder.Options.Any(optionData => optionData.Option == senderItem.Items[args.Index]))
             {
                 VisualScriptingTools.Log.AddLog("Option of the same type already exists.", VRageEditor.Managers.Logger.LogSeverity.Warning);
                 args.Cancel = true;
                 return;
             }
 
-            var previousOption = senderItem.Items[args.PreviousIndex];
             var newOption = senderItem.Items[args.Index];
-            // Only a change between two real entries renames the stored option; moving from or to
-            // the empty slot leaves Options as it is.
-            if (args.PreviousIndex != 0 && args.Index != 0)
+            // The row's stored option takes the new entry; choosing the empty slot clears it.
+            var rowIndex = m_optionItems.IndexOf(senderItem);
+            if (rowIndex != -1)
             {
-                for (int i = 0; i < ObjectBuilder.Options.Count; i++)
-                {
-                    if (ObjectBuilder.Options[i].Option == previousOption)
-                    {
-                        var optionData = ObjectBuilder.Options[i];
-                        optionData.Option = newOption;
-                        ObjectBuilder.Options[i] = optionData;
-                        break;
-                    }
-                }
+                var optionData = ObjectBuilder.Options[rowIndex];
+                optionData.Option = newOption;
+                ObjectBuilder.Options[rowIndex] = optionData;
             }
         }
 
@@ -213,7 +210,7 @@ namespace VisualScriptingPlugin.Nodes
                 }
             }
 
-            if (ObjectBuilder.Options.Any(optionData => optionData.Option == args.Text))
+            if (!string.IsNullOrEmpty(args.Text) && ObjectBuilder.Options.Any(optionData => optionData.Option == args.Text))
             {
                 VisualScriptingTools.Log.AddLog("Option of the same type already exists.", VRageEditor.Managers.Logger.LogSeverity.Warning);
                 args.Cancel = true;
@@ -240,12 +237,10 @@ namespace VisualScriptingPlugin.Nodes
             //Option added
             if (!string.IsNullOrEmpty(args.Text))
             {
-                var opData = new MyObjectBuilder_SwitchScriptNode.OptionData()
-                {
-                    Option = args.Text,
-                    SequenceOutput = -1
-                };
-                ObjectBuilder.Options.Add(opData);
+                var rowIndex = m_optionItems.IndexOf(item);
+                var opData = ObjectBuilder.Options[rowIndex];
+                opData.Option = args.Text;
+                ObjectBuilder.Options[rowIndex] = opData;
             }
 
             //option removed

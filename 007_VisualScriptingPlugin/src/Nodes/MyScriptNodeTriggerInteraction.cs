@@ -126,14 +126,16 @@ namespace VisualScriptingPlugin.Nodes
                 Node.AddItem(item);
                 ObjectBuilder.InputNames.Add(variable.Item1);
                 ObjectBuilder.InputTypes.Add(variable.Item2.Name);
+                ObjectBuilder.InputIDs.Add(MyVariableIdentifier.Default);
             }
         }
 
         private void BeforeEventRemoved(MyScriptNodeEventInteraction interaction)
         {
             // Clears the selection if it is out of range or names the event being removed.
-            if (m_eventTypeDown.Items.Length <= m_eventTypeDown.SelectedIndex ||
-                interaction.Name == m_eventTypeDown.Items[m_eventTypeDown.SelectedIndex])
+            if (m_eventTypeDown.SelectedIndex >= 0 &&
+                (m_eventTypeDown.Items.Length <= m_eventTypeDown.SelectedIndex ||
+                interaction.Name == m_eventTypeDown.Items[m_eventTypeDown.SelectedIndex]))
             {
                 m_eventTypeDown.SelectedIndex = -1;
             }
@@ -257,6 +259,9 @@ namespace VisualScriptingPlugin.Nodes
                 m_inputItems.Add(item);
                 m_inputItemTypes.Add(type);
                 Node.AddItem(item);
+                // Files saved before each row got an ID hold fewer IDs than rows.
+                if (ObjectBuilder.InputIDs.Count <= i)
+                    ObjectBuilder.InputIDs.Add(MyVariableIdentifier.Default);
             }
         }
 

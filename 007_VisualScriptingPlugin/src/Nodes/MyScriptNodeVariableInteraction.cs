@@ -131,9 +131,9 @@ namespace VisualScriptingPlugin.Nodes
             labelValue = new NodeCompositeItem(typeLabel, m_typeDropDown);
             Node.AddItem(labelValue);
 
-            // Reference types carry no literal value, so the value box is shown only for value
-            // types.
-            if(!m_currentType.IsClass)
+            // Reference types other than string carry no literal value, so the value box is shown
+            // only for value types and strings.
+            if(!m_currentType.IsClass || m_currentType == typeof(string))
                 Node.AddItem(m_valueBox);
 
             // Vector3D shows X/Y/Z boxes in place of the single value box.
@@ -226,7 +226,9 @@ namespace VisualScriptingPlugin.Nodes
             m_valueValidator.Configure(m_currentType);
 
             // Leaving Vector3D restores the single value box before any other layout change.
-            if (args.PreviousIndex == MyVisualScriptingProxy.SupportedTypes.IndexOf(typeof(Vector3D)))
+            var previousType = args.PreviousIndex >= 0 ? MyVisualScriptingProxy.SupportedTypes[args.PreviousIndex] : null;
+            if (args.PreviousIndex == MyVisualScriptingProxy.SupportedTypes.IndexOf(typeof(Vector3D)) ||
+                (previousType != null && previousType.IsClass && previousType != typeof(string) && !m_currentType.IsClass))
             {
                 SwitchToInput();
             }
@@ -312,8 +314,6 @@ namespace VisualScriptingPlugin.Nodes
             Node.AddItem(m_vectorZ);
 
             Node.AddItem(m_vectorOutputDummy);
-
-            m_nameValidator.IsFloat = true;
         }
 
         private void SwitchToReferenceType()

@@ -39,6 +39,8 @@ namespace VisualScriptingPlugin
                 // Read-only so the image path can only change through the file picker opened on
                 // click, or by clearing it.
                 m_customLoadingImageTextBox.ReadOnly = true;
+                m_customLoadingImageTextBox.Text = m_customLoadingScreenImage.Value;
+                m_customLoadingTextTextBox.Text = m_customLoadingText.Value;
                 // Expects the FirstRun text to parse as a boolean, such as "true" or "False". Any
                 // other value throws FormatException here, outside the try.
                 m_firstRunCheckbox.Checked = bool.Parse(m_firstRun.Value);

@@ -557,6 +557,13 @@ namespace VisualScriptingPlugin
 
         private void m_graph_NodeRemoved(object sender, NodeEventArgs e)
         {
+            var removedNode = e.Node.Tag as MyObjectBuilder_CampaignSMNode;
+            if (removedNode != null)
+            {
+                m_stateNamesToItems.Remove(removedNode.Name);
+                m_stateNamesToFromCampaignSmTransitions.Remove(removedNode.Name);
+            }
+
             IsDirty = true;
         }
 

@@ -165,7 +165,7 @@ namespace VisualScriptingPlugin
             // 
             this.m_imagePathTextBox.BackColor = System.Drawing.SystemColors.ScrollBar;
             this.m_imagePathTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.m_imagePathTextBox.ForeColor = System.Drawing.SystemColors.ScrollBar;
+            this.m_imagePathTextBox.ForeColor = System.Drawing.SystemColors.WindowText;
             this.m_imagePathTextBox.Location = new System.Drawing.Point(0, 0);
             this.m_imagePathTextBox.Name = "m_imagePathTextBox";
             this.m_imagePathTextBox.Size = new System.Drawing.Size(245, 20);

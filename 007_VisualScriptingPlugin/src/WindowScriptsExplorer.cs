@@ -346,7 +346,7 @@ namespace VisualScriptingPlugin
         {
             // Only common scripts can be dragged, and only on a single left click, so
             // double-clicks still open the script.
-            if (treeView.SelectedNode.Tag != null && (MyInteractionHandler.ScriptType)treeView.SelectedNode.Tag == MyInteractionHandler.ScriptType.Common)
+            if (treeView.SelectedNode != null && treeView.SelectedNode.Tag != null && (MyInteractionHandler.ScriptType)treeView.SelectedNode.Tag == MyInteractionHandler.ScriptType.Common)
             {
                 if(e.OriginalEventArgs.Clicks == 1 && e.OriginalEventArgs.Button == MouseButtons.Left)
                     DoDragDrop(e.Node, DragDropEffects.Copy);

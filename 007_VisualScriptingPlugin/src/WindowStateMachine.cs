@@ -427,6 +427,11 @@ namespace VisualScriptingPlugin
 		{
 			string nodeName = "Spread_" + m_idCounter++;
 
+			while (m_statesByName.ContainsKey(nodeName))
+			{
+				nodeName = "Spread_" + m_idCounter++;
+			}
+
 			var node = CreateSpreadNode(nodeName);
 			CreateNodeAtToolStripLocation(node, sender);
 			m_statesByName.Add(nodeName, new MyObjectBuilder_ScriptSMSpreadNode() { Name = nodeName, Position = new SerializableVector2(node.Location.X, node.Location.Y) });
@@ -448,6 +453,11 @@ namespace VisualScriptingPlugin
 		{
 			string nodeName = "WaitForAll_" + m_idCounter++;
 
+			while (m_statesByName.ContainsKey(nodeName))
+			{
+				nodeName = "WaitForAll_" + m_idCounter++;
+			}
+
 			var node = CreateWaitForAllNode(nodeName);
 			CreateNodeAtToolStripLocation(node, sender);
 			m_statesByName.Add(nodeName, new MyObjectBuilder_ScriptSMBarrierNode() { Name = nodeName, Position = new SerializableVector2(node.Location.X, node.Location.Y) });
@@ -456,6 +466,11 @@ namespace VisualScriptingPlugin
 		void finalToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			string nodeName = "Final_" + m_idCounter++;
+
+			while (m_statesByName.ContainsKey(nodeName))
+			{
+				nodeName = "Final_" + m_idCounter++;
+			}
 
 			var node = CreateFinalNode(nodeName);
 			CreateNodeAtToolStripLocation(node, sender);

@@ -27,6 +27,7 @@ namespace VRage.Components.Block
         bool m_inventoryUpdateScheduled;
 
         MyGridPhysicsShapeComponent m_physicsShapeComponent;
+        MyBlock m_prevBlock;
         public override void OnAddedToContainer()
         {
             base.OnAddedToContainer();
@@ -78,7 +79,7 @@ namespace VRage.Components.Block
         {
             m_inventoryUpdateScheduled = false;
             // The block may have been closed or detached during the frame it waited.
-            if (Entity == null || Entity.MarkedForClose || Entity.Parent == null || Entity.Parent.MarkedForClose)
+            if (Entity == null || Entity.MarkedForClose || Entity.Parent == null || Entity.Parent.MarkedForClose || m_physicsShapeComponent == null)
                 return;
             m_physicsShapeComponent.InvalidateBlockMass(this.Block);
         }
@@ -87,6 +88,7 @@ namespace VRage.Components.Block
         {
             // Removing scheduled updates
             RemoveScheduledUpdate(UpdateMass);
+            m_inventoryUpdateScheduled = false;
             // The provider is unregistered so the grid no longer calls back into a block that left
             // the scene.
             if (m_physicsShapeComponent != null)
@@ -133,6 +135,7 @@ namespace VRage.Components.Block
             Entity.PositionComp.LocalAABB = bounds;
             if (wasInGrid)
             {
+                m_prevBlock = prevBlock;
                 OnMove();
             }
             OnBlockChanged?.Invoke(this, prevBlock, m_block);
@@ -142,7 +145,7 @@ namespace VRage.Components.Block
         {
             if (m_physicsShapeComponent != null)
             {
-                m_physicsShapeComponent.SetBlockAdditionalMassProvider(this.Block, null);
+                m_physicsShapeComponent.SetBlockAdditionalMassProvider(m_prevBlock, null);
             }
             // Takes the physics shape component of the grid the block now belongs to.
             m_physicsShapeComponent = Entity.Parent.Get<MyGridPhysicsShapeComponent>();

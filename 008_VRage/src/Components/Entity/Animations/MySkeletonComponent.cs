@@ -250,7 +250,7 @@ namespace VRage.Components.Entity.Animations
         public MyCharacterBone GetClosestBone(Vector3D worldPos, out Matrix transform)
         {
             transform = Matrix.Identity;
-            if (Entity == null || Entity.MarkedForClose) 
+            if (Entity == null || Entity.MarkedForClose || CharacterBones == null || BoneAbsoluteTransforms == null) 
                 return null;
 
             var localPos = Vector3D.Transform(worldPos, Entity.PositionComp.WorldMatrixInvScaled);

@@ -356,8 +356,8 @@ namespace VRage.Components.Entity.CubeGrid
 		/// </remarks>
 		public void ChipOffFracturedPieces(MyBlock block, List<uint> skList, bool deferBlockRemoval, out bool destroyed, List<MyEntity> outFracturedPieces = null)
 		{
-			// Set before the argument checks because it is an out parameter; the result is never
-			// changed later in this method.
+			// Set before the argument checks because it is an out parameter; it is updated once the
+			// pieces are removed.
 			destroyed = false;
 
 			if (block == null)
@@ -408,9 +408,13 @@ namespace VRage.Components.Entity.CubeGrid
 			fracturedModel.RemoveModelParts(skList);
 
 			bool hasValidShape = fracturedModel.CollisionShapes.Any();
+			destroyed = !hasValidShape;
 			if (!hasValidShape)
 			{
-				m_gridData.RemoveBlock(block);
+				if (!deferBlockRemoval)
+				{
+					m_gridData.RemoveBlock(block);
+				}
 			}
 			else
 			{

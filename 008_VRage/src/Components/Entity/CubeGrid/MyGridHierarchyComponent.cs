@@ -355,8 +355,11 @@ namespace VRage.Components.Entity.CubeGrid
                     {
                         // put in local positions if block not loaded yet
                         MyBlock myBlock = m_gridDataComp.GetBlock((BlockId)bte.BlockId);
-                        Matrix localMatrix = m_gridDataComp.GetBlockLocalMatrix(myBlock);
-                        entityOb.PositionAndOrientation = new MyPositionAndOrientation(localMatrix);
+                        if (myBlock != null)
+                        {
+                            Matrix localMatrix = m_gridDataComp.GetBlockLocalMatrix(myBlock);
+                            entityOb.PositionAndOrientation = new MyPositionAndOrientation(localMatrix);
+                        }
                     }
 
                     MyBlock block = m_gridDataComp.GetBlock((BlockId)bte.BlockId);

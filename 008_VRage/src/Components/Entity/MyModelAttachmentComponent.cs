@@ -228,7 +228,7 @@ namespace VRage.Components.Entity
 
                 // Default entities get physics only while the new parent is static; under a
                 // dynamic parent they are deactivated.
-                if (newParent.Entity.Physics.IsStatic)
+                if (newParent?.Entity?.Physics == null || newParent.Entity.Physics.IsStatic)
                 {
                     foreach (var key in m_defaultEntities)
                     {

@@ -47,11 +47,12 @@ namespace VRage.Components.Physics
             base.OnMerge(mergeFrom);
             var other = (MyPhysicsConstraintGroup)mergeFrom;
             MyGroupHelpers.Merge(other, m_constraints, other.m_constraints);
-            // Reusing the other list avoids a copy when this group has nothing pending.
-            if (m_toUpdate == null)
-                m_toUpdate = other.m_toUpdate;
-            else if (other.m_toUpdate != null)
-                m_toUpdate.AddRange(other.m_toUpdate);
+            // Pending updates are queued one by one so this group registers its own fixed update.
+            if (other.m_toUpdate != null)
+            {
+                foreach (var constraint in other.m_toUpdate)
+                    AddUpdate(constraint);
+            }
 
             // Handlers are moved rather than added so that no entity ever notifies both groups.
             foreach (MyEntity entity in other.Graph.Vertices)
@@ -84,8 +85,11 @@ namespace VRage.Components.Physics
             {
                 foreach (var constraint in splitGroup.m_constraints.Values)
                 {
-                    if (m_toUpdate.Remove(constraint))
+                    if (m_toUpdate.Contains(constraint))
+                    {
+                        RemoveUpdate(constraint);
                         splitGroup.AddUpdate(constraint);
+                    }
                 }
             }
             foreach (MyEntity entity in splitGroup.Graph.Vertices)
@@ -402,6 +406,7 @@ namespace VRage.Components.Physics
             if (m_constraints.TryGetValue(edge, out var previous))
             {
                 m_constraints[edge] = link;
+                link.Init(left, right);
                 if (Active)
                 {
                     previous.Deactivate();
@@ -458,13 +463,13 @@ namespace VRage.Components.Physics
             if (!m_toUpdate.Contains(constraint))
             {
                 m_toUpdate.Add(constraint);
-            }
-            // Registers on the transition from empty to one so the scheduler gets one
-            // registration. It runs after the physics update so constraints see the bodies'
-            // stepped state.
-            if (m_toUpdate.Count == 1)
-            {
-                AddFixedUpdate(Update, MyUpdateScheduler.GetUpdatePriorityAfter(typeof(MyPhysicsUpdateProxy)));
+                // Registers on the transition from empty to one so the scheduler gets one
+                // registration. It runs after the physics update so constraints see the bodies'
+                // stepped state.
+                if (m_toUpdate.Count == 1)
+                {
+                    AddFixedUpdate(Update, MyUpdateScheduler.GetUpdatePriorityAfter(typeof(MyPhysicsUpdateProxy)));
+                }
             }
         }
         private void RemoveUpdate(MyConstraint constraint)

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using VRage.Game;
 using VRage.Game.Definitions;
+using VRage.ObjectBuilder;
 using VRage.ObjectBuilders;
 using VRage.ObjectBuilders.Definitions.Components;
 using VRage.Utils;
@@ -32,11 +33,13 @@ namespace VRage.Definitions.Components
         }
 
         /// <summary>
-        /// Writes out only the base fields; the postprocessing steps are not written back.
+        /// Writes out the base fields and the postprocessing steps.
         /// </summary>
         public override MyObjectBuilder_DefinitionBase GetObjectBuilder()
         {
             var builder = (MyObjectBuilder_VoxelMesherComponentDefinition) base.GetObjectBuilder();
+
+            builder.PostprocessingSteps = new MySerializableList<MyObjectBuilder_VoxelPostprocessing>(this.PostProcessingSteps);
 
             return builder;
         }

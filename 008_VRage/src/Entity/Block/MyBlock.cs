@@ -142,9 +142,8 @@ namespace VRage.Entity.Block
             }
 
             // Index 0 picks the preview model and index k picks AdditionalModels[k-1]; with 2
-            // additional models, Next(0,2) yields 0 or 1, so the last additional model is never
-            // chosen.
-            var randomModel = MyRandom.Instance.Next(0, m_definition.AdditionalModels.Count);
+            // additional models, Next(0,3) yields 0, 1 or 2, so every model can be chosen.
+            var randomModel = MyRandom.Instance.Next(0, m_definition.AdditionalModels.Count + 1);
             var modelData = MyModels.GetModelOnlyData(randomModel == 0 ? m_definition.PreviewModel : m_definition.AdditionalModels[randomModel - 1]);
 
             SetModel(modelData);
@@ -177,9 +176,10 @@ namespace VRage.Entity.Block
         {
             var block = Factory.CreateObjectBuilder<MyObjectBuilder_Block>(this);
             block.Orientation = Orientation;
-            // Stores the cached m_min, which is only current if GetRange has run since Position or
-            // Orientation last changed.
-            block.Min = m_min;
+            // Stores the range min from GetRange, which recomputes it if Position or Orientation
+            // changed since it was last cached.
+            GetRange(out var min, out _);
+            block.Min = min;
             block.DefinitionId = DefinitionId;
             block.Id = Id.Value;
             return block;

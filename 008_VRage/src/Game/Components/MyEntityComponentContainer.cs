@@ -221,7 +221,7 @@ namespace VRage.Game.Components
                 // Definition lookup order: the container's own entry for this id, then the global
                 // definition for the full id, then for the type id alone. With none, the component
                 // stays uninitialized.
-                if (containerDefinition.ComponentIndex.TryGetValue(serializedComponent.GetId(), out containerComponent))
+                if (containerDefinition != null && containerDefinition.ComponentIndex.TryGetValue(serializedComponent.GetId(), out containerComponent))
                 {
                     definition = containerComponent.Definition;
                 }
@@ -499,7 +499,8 @@ namespace VRage.Game.Components
         {
             AddToList(component);
 
-            HandleComponentAdded(component);
+            if (component.Container != this)
+                HandleComponentAdded(component);
 
             return component;
         }
@@ -914,8 +915,9 @@ namespace VRage.Game.Components
                     }
                     else
                     {
-                        int index = m_components.IndexOf(operation.Component);  // Checking if it actually exists was skipped
-                        m_components.RemoveAt(index);
+                        int index = m_components.IndexOf(operation.Component);  // May already be gone if a replayed add replaced it
+                        if (index >= 0)
+                            m_components.RemoveAt(index);
                     }
                     executed++;
                 }

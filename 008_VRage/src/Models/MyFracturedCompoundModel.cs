@@ -477,9 +477,9 @@ namespace VRage.Models {
                     var modelSpaceLine = line.Transform((MatrixD)Matrix.Invert(mp.Matrix));
 
                     var subResult = new MyIntersectionResultLineTriangle();
-                    mp.Model.GetIntersectionWithLine(ref modelSpaceLine, ref subResult);
+                    var hit = mp.Model.GetIntersectionWithLine(ref modelSpaceLine, ref subResult);
 
-                    if (subResult.Distance < result.Distance) {
+                    if (hit && subResult.Distance < result.Distance) {
                         result = subResult;
                         intersects = true;
                     }

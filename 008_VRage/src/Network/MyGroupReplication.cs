@@ -331,7 +331,9 @@ namespace VRage.Network
             {
                 closure.m_edgeCounts[edge] = m_edgeCounts[edge];
             }
-            foreach (var entity in Entities)
+            foreach (var vertex in splitGraph.Vertices)
+                vertex.SetClosure(closure);
+            foreach (var entity in Entities.ToList())
             {
                 foreach (var group in entity.GetGroups())
                 {
@@ -340,6 +342,7 @@ namespace VRage.Network
                     {
                         m_childEntities.Remove(entity);
                         closure.m_childEntities.Add(entity);
+                        entity.SetClosure(closure);
                         break;
                     }
                 }

@@ -25,11 +25,13 @@ namespace VRage.ObjectBuilders.Components.Entity.Grid
 
         public void Remap(IMySceneRemapper remapper)
         {
+            if (BlockToEntityMap == null)
+                return;
             for (var i = 0; i < BlockToEntityMap.Count; ++i)
             {
                 var ob = BlockToEntityMap[i];
                 remapper.RemapObject(MyBlock.SceneType, ref ob.BlockId);
-                ob.Entity.Remap(remapper);
+                ob.Entity?.Remap(remapper);
                 // BlockToEntity is a struct, so ob is a copy; storing it back is what keeps the
                 // remapped BlockId.
                 BlockToEntityMap[i] = ob;

@@ -151,8 +151,8 @@ namespace VRage.Scene
             for (var i = 0; i < groupDataCasted.Edges.Count; i++)
             {
                 var edge = groupDataCasted.Edges[i];
-                // An edge with a missing entity adds no EdgeData entry, which would put the later
-                // entries one index off from Edges.
+                // An edge with a missing entity adds an empty EdgeData entry, so the later
+                // entries keep the same index as Edges.
                 if (group.Scene.TryGetEntity((EntityId)edge.Left, out VRage.Game.Entity.MyEntity left) && group.Scene.TryGetEntity((EntityId)edge.Right, out VRage.Game.Entity.MyEntity right))
                 {
                     var links = group.GetLinks(left, right);
@@ -173,6 +173,10 @@ namespace VRage.Scene
                         serializedLinks = links.Select(convert).ToArray();
                     }
                     groupDataCasted.EdgeData.Add(serializedLinks);
+                }
+                else
+                {
+                    groupDataCasted.EdgeData.Add(Array.Empty<TSerializedLink>());
                 }
             }
         }

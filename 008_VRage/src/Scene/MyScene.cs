@@ -520,11 +520,14 @@ namespace VRage.Scene
 					{
 						Log.Error($"Merging scene {source} into {this}: Group {group} has the same id as existing group {existing}.");
 						if (destroyConflicting)
+						{
 							source.Destroy(group, unMapEntities: true);
+							continue;
+						}
 					}
 
-					// A source group with a clashing id still replaces the existing entry here,
-					// after the source copy has been destroyed.
+					// Without destroyConflicting, a source group with a clashing id still replaces
+					// the existing entry here.
 					m_groups[group.Id] = group;
 					group.SetScene(this);
 					CheckGroupConsistency(group);

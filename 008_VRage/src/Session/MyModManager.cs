@@ -203,13 +203,13 @@ namespace VRage.Session
                     Directory.Delete(tmp, true);
                 }
 
-                // Files with the same name in different subfolders overwrite each other in the
-                // flat temp folder.
+                // Each file gets its own numbered subfolder, so files with the same name in
+                // different subfolders stay apart.
                 foreach (var file in scriptFiles)
                 {
                     try
                     {
-                        string copyFile = Path.Combine(tmp, Path.GetFileName(file));
+                        string copyFile = Path.Combine(tmp, m_cachedFiles.Count.ToString(), Path.GetFileName(file));
 
                         using (var reader = new StreamReader(MyFileSystem.OpenRead(file)))
                             using (var writer = new StreamWriter(MyFileSystem.OpenWrite(copyFile, FileMode.Create)))

@@ -363,10 +363,14 @@ namespace VRage.Session
         /// </summary>
         private bool ShouldRegisterComponent(Type type, out MySessionDefinition.ComponentData data)
         {
+            var selected = m_componentsToLoad.Contains(type.Name) ||
+                           (type.FullName != null && m_componentsToLoad.Contains(type.FullName));
             //map from the type.Name to the right one with Mod name lookup
             if (m_sessionDefinition.SessionComponents.TryGetValue(type.Name, out data) ||
                 (type.FullName != null && m_sessionDefinition.SessionComponents.TryGetValue(type.FullName, out data)))
             {
+                if (!selected)
+                    return false;
                 // Side checks: on a non-dedicated process (client) and on a server, each of the
                 // two flags can allow the component. A listen host counts as both, so either flag
                 // is enough there.
@@ -375,9 +379,9 @@ namespace VRage.Session
                 return (data.Server && serverOnly) || (data.Client && clientOnly);
             }
 
-            // not found, no definition - skip
+            // not found, no definition - register only when enabled for this session
             data = new MySessionDefinition.ComponentData {Name = type.Name};
-            return false;
+            return selected;
         }
 
         /// <summary>

@@ -391,7 +391,8 @@ namespace VRage.Session
         {
             lock (m_fileStreams)
             {
-                m_fileStreams.TryGetValue(stream.FileId, out var io);
+                if (!m_fileStreams.TryGetValue(stream.FileId, out var io))
+                    return;
                 io.Streams.Remove(stream);
 
                 if (io.Streams.Count == 0)
@@ -486,8 +487,8 @@ namespace VRage.Session
         }
 
         /// <summary>
-        /// Opens a temporary file for moving and marks it to be deleted once its last tracked
-        /// stream closes. Open readers do not block this; any open writer makes it throw instead.
+        /// Opens a temporary file for moving; a successful save releases and deletes it afterwards.
+        /// Open readers do not block this; any open writer makes it throw instead.
         /// </summary>
         private Stream OpenRead(ulong fileId)
         {
@@ -808,7 +809,7 @@ namespace VRage.Session
         internal void SaveAs(MySessionDelta delta, string newPath)
         {
             newPath = newPath == null ? null : Path.GetFullPath(newPath);
-            if (newPath == null || newPath == BasePath)
+            if (newPath == null || MyFileSystem.TerminatePath(newPath) == BasePath)
             {
                 Apply(delta);
                 return;
@@ -917,7 +918,10 @@ namespace VRage.Session
                     // Indexing m_fileStatus directly throws if the path was removed from the table
                     // in the meantime.
                     if (m_fileStatus[file].Version < m_latestVersion && successful)
+                    {
+                        ReleaseTempFile(m_fileStatus[file].FileId);
                         m_fileStatus.Remove(file);
+                    }
                     else
                     {
                         var info = m_fileStatus[file];
@@ -925,6 +929,26 @@ namespace VRage.Session
                         m_fileStatus[file] = info;
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Deletes a released temporary file, or marks it to be deleted when its last tracked
+        /// stream closes.
+        /// </summary>
+        private void ReleaseTempFile(ulong fileId)
+        {
+            if (fileId == NullFileId)
+                return;
+            lock (m_fileStreams)
+            {
+                if (m_fileStreams.TryGetValue(fileId, out var io))
+                {
+                    io.DeleteOnClose = true;
+                    m_fileStreams[fileId] = io;
+                }
+                else
+                    File.Delete(GetFilePath(fileId));
             }
         }
 

@@ -47,7 +47,14 @@ namespace VRage.Scripting.MemorySafeTypes
             // Charging the difference in Count after the call means only elements that were
             // actually added are counted; an empty collection reports zero.
             int oldCount = Count;
-            base.AddRange(collection);
+            base.InsertRange(Count, collection);
+            IlInjector.AddMemoryUsage(IntPtr.Size * (Count - oldCount)); // Reference size per added element
+        }
+
+        public override void InsertRange(int index, ICollection c)
+        {
+            int oldCount = Count;
+            base.InsertRange(index, c);
             IlInjector.AddMemoryUsage(IntPtr.Size * (Count - oldCount)); // Reference size per added element
         }
     }

@@ -92,10 +92,12 @@ namespace VRage.Scripting.MemorySafeTypes
             }
             set
             {
+                bool isNewKey = !base.ContainsKey(key);
                 base[key] = value;
-                // Unlike the dictionary wrapper, every assignment is charged, including one that
-                // replaces the value of an existing key.
-                IlInjector.AddMemoryUsage(m_bucketSize);
+                // Only an assignment that adds a new key is charged; replacing the value of an
+                // existing key is not.
+                if (isNewKey)
+                    IlInjector.AddMemoryUsage(m_bucketSize);
             }
         }
     }

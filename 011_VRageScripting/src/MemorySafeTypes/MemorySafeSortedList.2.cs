@@ -10,8 +10,7 @@ namespace VRage.Scripting.MemorySafeTypes
 		private static readonly int m_keySize = TypeSizeCache.GetTypeSize(typeof(TKey));
 		private static readonly int m_valueSize = TypeSizeCache.GetTypeSize(typeof(TValue));
 		/// <summary>
-		/// Constructors charge value size plus this per slot, while Add and the indexer also charge
-		/// key size.
+		/// Constructors charge key and value size plus this per slot, as do Add and the indexer.
 		/// </summary>
 		private const int ENTRY_OVERHEAD = 4; // index
 
@@ -23,7 +22,7 @@ namespace VRage.Scripting.MemorySafeTypes
 		public MemorySafeSortedList(int capacity)
 			: base(capacity)
 		{
-			IlInjector.AddMemoryUsage(24 + (m_valueSize + ENTRY_OVERHEAD) * capacity);
+			IlInjector.AddMemoryUsage(24 + (m_keySize + m_valueSize + ENTRY_OVERHEAD) * capacity);
 		}
 
 		public MemorySafeSortedList(IComparer<TKey> comparer)
@@ -35,19 +34,19 @@ namespace VRage.Scripting.MemorySafeTypes
 		public MemorySafeSortedList(IDictionary<TKey, TValue> dictionary)
 			: base(dictionary)
 		{
-			IlInjector.AddMemoryUsage(24 + (m_valueSize + ENTRY_OVERHEAD) * dictionary.Count);
+			IlInjector.AddMemoryUsage(24 + (m_keySize + m_valueSize + ENTRY_OVERHEAD) * dictionary.Count);
 		}
 
 		public MemorySafeSortedList(IDictionary<TKey, TValue> dictionary, IComparer<TKey> comparer)
 			: base(dictionary, comparer)
 		{
-			IlInjector.AddMemoryUsage(24 + (m_valueSize + ENTRY_OVERHEAD) * dictionary.Count);
+			IlInjector.AddMemoryUsage(24 + (m_keySize + m_valueSize + ENTRY_OVERHEAD) * dictionary.Count);
 		}
 
 		public MemorySafeSortedList(int capacity, IComparer<TKey> comparer)
 			: base(capacity, comparer)
 		{
-			IlInjector.AddMemoryUsage(24 + (m_valueSize + ENTRY_OVERHEAD) * capacity);
+			IlInjector.AddMemoryUsage(24 + (m_keySize + m_valueSize + ENTRY_OVERHEAD) * capacity);
 		}
 
 		/// <summary>
@@ -67,10 +66,11 @@ namespace VRage.Scripting.MemorySafeTypes
 			}
 			set
 			{
-				// Every set charges a full entry, even when the key already exists and nothing
-				// grows.
+				// Only a set that adds a new key charges a full entry.
+				bool isNewKey = !base.ContainsKey(key);
 				base[key] = value;
-				IlInjector.AddMemoryUsage(m_keySize + m_valueSize + ENTRY_OVERHEAD);
+				if (isNewKey)
+					IlInjector.AddMemoryUsage(m_keySize + m_valueSize + ENTRY_OVERHEAD);
 			}
 		}
 	}

@@ -173,9 +173,8 @@ internal class TypeSafetyAndBlockRewriter : ScriptRewriter
 
     public override SyntaxNode? VisitMethodDeclaration(MethodDeclarationSyntax node)
     {
-        // Abstract, interface and extern methods take the default visit and their return type is
-        // not transformed.
-        if (node.Body == null && node.ExpressionBody == null)
+        // Extern methods take the default visit and their return type is not transformed.
+        if (node.Body == null && node.ExpressionBody == null && node.Modifiers.Any(SyntaxKind.ExternKeyword))
             return base.VisitMethodDeclaration(node);
 
         var updatedNode = (MethodDeclarationSyntax)base.VisitMethodDeclaration(node)!;

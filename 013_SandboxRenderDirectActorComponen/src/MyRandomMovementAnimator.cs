@@ -125,12 +125,12 @@ namespace Sandbox.RenderDirect.ActorComponents
 
                 // A changed Min or Max drops the cached box, so it is rebuilt at the end of this
                 // update.
-                if (m_min != initData.Min)
+                if (initData.Min != null && m_min != initData.Min)
                 {
                     m_min = initData.Min;
                     m_box = null;
                 }
-                if (m_max != initData.Max)
+                if (initData.Max != null && m_max != initData.Max)
                 {
                     m_max = initData.Max;
                     m_box = null;
@@ -217,7 +217,7 @@ namespace Sandbox.RenderDirect.ActorComponents
                 }
                 else
                 {
-                    if (max < maxAcceptable)
+                    if (max > maxAcceptable)
                     {
                         return (float)(m_random.NextDouble() * (max - maxAcceptable) + maxAcceptable);
                     }

@@ -149,8 +149,10 @@ namespace Sandbox.RenderDirect.ActorComponents
         {
             m_nextUpdateTime = MyTimeSpan.Zero;
             // OnDataChanged is reached only from Update, and the strength path may get here before
-            // any FlameData; that path reads Light.Data without a null check.
-            NeedsPerFrameUpdate = m_flames.Count > 0 && m_strength >= 0.0f;
+            // any FlameData; without a light, per-frame work stays off and nothing is updated.
+            NeedsPerFrameUpdate = Light != null && m_flames.Count > 0 && m_strength >= 0.0f;
+            if (Light == null)
+                return;
             var lightData = Light.Data;
             bool updateLight = false;
             if (NeedsPerFrameUpdate)

@@ -21,7 +21,7 @@ namespace VRage.RemoteClient.Core
             {
                 // BeginInvoke queues the call without waiting, so handlers run after the setter
                 // has returned.
-                MainControl.BeginInvoke(new Action(() => PropertyChanged.Invoke(this, new PropertyChangedEventArgs(propertyName))));
+                MainControl.BeginInvoke(new Action(() => { var handler = PropertyChanged; if (handler != null) handler.Invoke(this, new PropertyChangedEventArgs(propertyName)); }));
                 return;
             }
             PropertyChanged.Invoke(this, new PropertyChangedEventArgs(propertyName));

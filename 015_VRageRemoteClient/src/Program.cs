@@ -19,6 +19,7 @@ namespace VRage.RemoteClient
             // The handler is hooked before any form is created, so a failure during startup is
             // still reported.
             AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
+            Application.ThreadException += (sender, e) => LogException(e.Exception, true);
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new MainForm());

@@ -56,6 +56,13 @@ namespace VRage.Scripting.MemorySafeTypes
 			IlInjector.AddMemoryUsage((long)m_elementSize * (Count - oldCount));
 		}
 
+		public new void InsertRange(int index, IEnumerable<T> collection)
+		{
+			int oldCount = Count;
+			base.InsertRange(index, collection);
+			IlInjector.AddMemoryUsage((long)m_elementSize * (Count - oldCount));
+		}
+
 		/// <summary>
 		/// Rewrapping the base result makes the new list charged through the collection
 		/// constructor.

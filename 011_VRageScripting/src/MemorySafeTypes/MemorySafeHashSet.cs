@@ -53,5 +53,13 @@ namespace VRage.Scripting.MemorySafeTypes
             }
             return added;
         }
+
+        public new void UnionWith(IEnumerable<T> other)
+        {
+            int oldCount = Count;
+            base.UnionWith(other);
+            // Only newly inserted elements are charged; elements already present add nothing.
+            IlInjector.AddMemoryUsage((m_elementSize + SLOT_OVERHEAD) * (Count - oldCount));
+        }
     }
 }

@@ -64,9 +64,11 @@ namespace VRage.Scripting.MemorySafeTypes
 			}
 			set
 			{
+				bool isNewKey = !base.ContainsKey(key);
 				base[key] = value;
-				// Track memory for an entry, whether or not the key was already in the list.
-				IlInjector.AddMemoryUsage(m_entrySize);
+				// Only an assignment that adds a new key is charged.
+				if (isNewKey)
+					IlInjector.AddMemoryUsage(m_entrySize);
 			}
 		}
 	}

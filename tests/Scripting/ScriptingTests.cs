@@ -22,8 +22,12 @@ namespace VRage.Tests.Scripting
         {
             var tree = CSharpSyntaxTree.ParseText(@"
 using System.Collections.Generic;
-class Script
+interface IScript { List<int> Get(); }
+abstract class Base { public abstract List<int> Make(); }
+class Script : Base, IScript
 {
+    public List<int> Get() { return new List<int>(); }
+    public override List<int> Make() => new List<int>();
     List<int> m_values = new List<int>();
     public Dictionary<string, List<int>> Run(bool flag)
     {
@@ -66,6 +70,23 @@ class Script
             var queue = new MemorySafeQueue();
             queue.Enqueue("x");
             Assert.Equal(24 + System.IntPtr.Size, IlInjector.MemoryUsage - before);
+
+            var arrayList = new MemorySafeArrayList();
+            before = IlInjector.MemoryUsage;
+            arrayList.InsertRange(0, new object[] { 1, 2, 3 });
+            arrayList.AddRange(new object[] { 4, 5 });
+            Assert.Equal(5 * System.IntPtr.Size, IlInjector.MemoryUsage - before);
+
+            var table = new MemorySafeHashtable();
+            before = IlInjector.MemoryUsage;
+            table["a"] = 1;
+            long oneKey = IlInjector.MemoryUsage - before;
+            table["a"] = 2;
+            Assert.Equal(oneKey, IlInjector.MemoryUsage - before);
+
+            before = IlInjector.MemoryUsage;
+            new MemorySafeSortedList<long, long>(10);
+            Assert.Equal(24 + (8 + 8 + 4) * 10, IlInjector.MemoryUsage - before);
         }
     }
 }

@@ -105,9 +105,9 @@ namespace VisualScriptingPlugin.Nodes
         }
 
         /// <summary>
-        /// The input type comes from whatever is linked. For Input A that is A's own link, and for
-        /// any other connector it is Input B's link. If the queried input has no link, the result
-        /// is null, even when the other input is linked.
+        /// The input type comes from the other operand's link: for Input A that is Input B's link,
+        /// and for any other connector it is Input A's link. If that link is missing, the result
+        /// is null, even when the queried input is linked.
         /// </summary>
         public override Type GetInputType(NodeConnector input)
         {
@@ -178,7 +178,7 @@ namespace VisualScriptingPlugin.Nodes
                     return typeof(string);
             }
 
-            // The output connector is not Input A's connector, so this resolves through Input B's
+            // The output connector is not Input A's connector, so this resolves through Input A's
             // link.
             return GetInputType(output);
         }

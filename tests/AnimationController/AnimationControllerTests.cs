@@ -123,8 +123,11 @@ namespace VRage.Tests.AnimationController
 
                 Open(host, severalFile, dialog => dialog.DialogResult = DialogResult.OK);
                 Assert.Equal("Error: Loading of animation controller definition failed: Animation controller currently does not support more than one controller in file.", host.Logs.Last());
+                // A failed load keeps the controller being edited.
+                Assert.Equal("Unknown", host.Plugin.DataLayer.Controller.Id.SubtypeName);
                 Open(host, noneFile, dialog => dialog.DialogResult = DialogResult.OK);
                 Assert.Equal("Error: Loading of animation controller definition failed: File does not contain any animation controller definitions.", host.Logs.Last());
+                Assert.Equal("Unknown", host.Plugin.DataLayer.Controller.Id.SubtypeName);
             }
         }
 
@@ -363,6 +366,12 @@ namespace VRage.Tests.AnimationController
                 Assert.Equal(new[] { "State1", "State2", "State1_1", "State2_1" }, machine.Nodes.Select(x => x.Name));
                 Assert.Equal(new[] { "State1>State2", "State1_1>State2_1" }, machine.Transitions.Select(x => x.From + ">" + x.To));
                 Assert.Equal(4, graph.Nodes.Count());
+
+                // Deleting the pasted node removes its own transition only, not the one selected before.
+                graph.FocusElement = GuiNode(graph, "State1").Connections.Single();
+                graph.FocusElement = GuiNode(graph, "State1_1");
+                graph.RemoveNode(GuiNode(graph, "State1_1"));
+                Assert.Equal(new[] { "State1>State2" }, machine.Transitions.Select(x => x.From + ">" + x.To));
 
                 var tree = host.TreeWindow;
                 var states = AcHost.Get<ListBox>(tree, "lstAllStates");

@@ -162,10 +162,11 @@ namespace VRage.Tests.ModelBuilder
         public void ExamineStartsTheSceneViewer()
         {
             var folder = NewFolder();
-            var hull = Write(Path.Combine(folder, "Content", "hull.fbx"), "Objects:  {\n\tModel: 1, \"Model::Hull\", \"Mesh\" {\n\t}\n}\n");
+            // Spaces in the path: the viewer must get it as one argument.
+            var hull = Write(Path.Combine(folder, "My Content", "hull model.fbx"), "Objects:  {\n\tModel: 1, \"Model::Hull\", \"Mesh\" {\n\t}\n}\n");
             using (var editor = new MyTestEditor(folder))
             {
-                editor.Session.ContentPath = Path.Combine(folder, "Content");
+                editor.Session.ContentPath = Path.Combine(folder, "My Content");
                 ((PluginSettings)editor.Plugin.Settings).FBXSceneTreeView = Path.Combine(editor.BinPath, "SceneTreeView.exe");
                 var tree = (RadTreeView)editor.Node(hull).TreeView;
                 tree.SelectedNode = editor.Node(hull);

@@ -157,6 +157,10 @@ namespace VRage.Tests.ModelViewer
             var picked = Model(Path.Combine(root, "picked.mwm"), Material("Picked"));
             var chosen = Model(Path.Combine(root, "chosen.mwm"), Material("Chosen"));
             var dropped = Model(Path.Combine(root, "DROPPED.MWM"), Material("Dropped"));
+            // The dropped model has no collision tag, which ragdoll loading (on by default) must allow: its last
+            // tag, HavokCollisionGeometry with no bytes (name length, name, payload length, payload), is cut off.
+            using (var file = File.OpenWrite(dropped))
+                file.SetLength(file.Length - (1 + "HavokCollisionGeometry".Length + 4 + 4));
             using (var host = new MyViewerHost(folder))
             {
                 Func<string, bool> shown = path => host.Plugin.LastLoadedModel == path && MyRenderProxy.RenderObjects.Values.Count(x => x == path) == 1;
@@ -249,6 +253,8 @@ namespace VRage.Tests.ModelViewer
                 Edit(grid, "DisplayGbufferNormal", true);
                 Edit(grid, "EnableShadows", false);
                 Edit(grid, "WindStrength", 2.5f);
+                Edit(grid, "DisplayShadowsWithDebug", true);
+                Assert.True(MyRenderProxy.Settings.DisplayShadowSplitsWithDebug);
                 Assert.True(MyRenderProxy.Settings.DisplayGbufferNormal);
                 Assert.False(MyRenderProxy.Settings.EnableShadows);
                 Assert.Equal(2.5f, MyRenderProxy.Settings.WindStrength);

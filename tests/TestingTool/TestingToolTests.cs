@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -221,10 +223,49 @@ namespace VRage.Tests.TestingTool
                 image.Save(last, ImageFormat.Png);
             }
             Assert.False(Utils.CompareTestCase(name));
+            // The last run has one screenshot more than the reference.
+            int extra = Utils.GetScreenshotNum(name) - 1;
+            File.Delete(Utils.GetCurrentTestResultPath(name, extra));
 
             m_main.AcceptResult(name);
 
             Assert.True(Utils.CompareTestCase(name));
+            Assert.NotNull(Utils.GetCurrentTestResultPath(name, extra));
+        }
+
+        [Fact]
+        public void SavesAreComparedEntityByEntityWhateverTheIgnoreSetAndCulture()
+        {
+            var tags = new List<string> { "PositionAndOrientation" };
+            var ignore = new HashSet<string> { "ElapsedTime" };
+            StringBuilder log;
+            // A sector of entities, each given as "id x".
+            Func<string, string[], string> save = (file, entities) =>
+            {
+                file = Path.Combine(m_fixture.Root, file);
+                File.WriteAllText(file, "<MyObjectBuilder_Sector><SectorObjects>" + string.Concat(entities.Select(entity => entity.Split(' ')).Select(entity =>
+                    "<MyObjectBuilder_EntityBase><EntityId>" + entity[0] + "</EntityId><PositionAndOrientation><Position x=\"" + entity[1] + "\" y=\"2\" z=\"3\" />" +
+                    "</PositionAndOrientation></MyObjectBuilder_EntityBase>")) + "</SectorObjects></MyObjectBuilder_Sector>");
+                return file;
+            };
+            string reference = save("reference.sbs", new[] { "1 1", "2 1", "3 1" });
+
+            // With no ignore filters.
+            Assert.True(Utils.CompareDocs(reference, reference, 0, 0.01, tags, new HashSet<string>(), out log));
+            // Entity 2 is missing from the run, and the entity after it still counts.
+            Assert.False(Utils.CompareDocs(reference, save("moved.sbs", new[] { "1 1", "3 9" }), 0, 0.01, tags, ignore, out log));
+
+            // Saves write a dot as the decimal point whatever the culture.
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(Utils.CompareDocs(save("a.sbs", new[] { "1 1.25" }), save("b.sbs", new[] { "1 1.5" }), 0, 0.5, tags, ignore, out log));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -63,6 +63,15 @@ namespace VRage.Tests.TexturePacking
             Assert.Equal(new byte[] { 0, 0, 255, 255 }, dds.Texel(1, 1));
             // The transparent half takes the colour dilated from the opaque half.
             Assert.Equal(new byte[] { 0, 0, 255, 0 }, dds.Texel(6, 1));
+
+            // Without an alpha file, the alpha takes the default value, here set on the channel's second stream.
+            var profile = InWork("pair", "DefaultAlpha");
+            File.WriteAllText(profile, TexturePackingFixture.Config("linear", "", string.Format(TexturePackingFixture.PAIR, "False", "False", 0, ""))
+                .Replace("alpha</stream>", "alpha</stream>\n    <stream channel=\"A\" linearSpace=\"True\" default=\"128\">mask</stream>"));
+            MySettingsProvider.Instance.MakeActive(new Profile(profile));
+            run = Drop(new JobController(), colour);
+            Assert.Empty(run.Errors);
+            Assert.Equal(128, new Dds(InWork("Output", "rock_cm.dds")).Texel(1, 1)[3]);
         }
 
         [Fact]

@@ -69,6 +69,13 @@ namespace VRage.Tests.VisualScripting
                 Assert.Equal(2, sm.Transitions.Count(transition => transition.To == "Second" || transition.From == "Second"));
                 Assert.Equal(new[] { "Done", "Done" }, sm.Transitions.Where(transition => transition.To == (string)barrier.Tag).Select(transition => transition.Name));
                 Assert.Equal(new[] { "Mission01_Start" }, sm.Cursors.Select(cursor => cursor.NodeName));
+
+                // A closed tab opens again with what was saved.
+                ((HostWindow)machine.Parent).Close();
+                var tab = (WindowStateMachine)MyInteractionHandler.Instance.Focus("Mission01_SM");
+                Assert.False(tab.IsDisposed);
+                Assert.IsType<HostWindow>(tab.Parent);
+                Assert.Equal(6, tab.GraphControl.Nodes.Count());
                 editor.Close(keepFiles: true);
 
                 var reopened = new TestEditor(editor);
@@ -79,6 +86,12 @@ namespace VRage.Tests.VisualScripting
                 var goalNode = again.GraphControl.Nodes.Single(node => (string)node.Tag == goalState.Name);
                 var scriptBox = (Graph.Items.NodeDropDownItem)goalNode.Items.ElementAt(3);
                 Assert.Equal("Goal", scriptBox.Items[scriptBox.SelectedIndex]);
+
+                // A new editor process counts names on only past the loaded transitions, so the count can reach a name the file holds.
+                string spreadName = (string)spread.Tag;
+                typeof(WindowStateMachine).GetField("m_idCounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, int.Parse(spreadName.Substring("Spread_".Length)));
+                AddState(again, "spreadToolStripMenuItem", 300, 300);
+                Assert.Equal(2, again.GraphControl.Nodes.Select(node => (string)node.Tag).Where(name => name.StartsWith("Spread_")).Distinct().Count());
                 reopened.Close();
             });
         }

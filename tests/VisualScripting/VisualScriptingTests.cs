@@ -82,13 +82,20 @@ namespace VRage.Tests.VisualScripting
                 NewScenario(creator, "Opened");
                 creator.Close(keepFiles: true);
                 string missionScripts = Path.Combine(creator.ModsPath, "Opened", "Scenarios", "Opened", "Scripts", "Mission01");
-                File.WriteAllText(Path.Combine(missionScripts, "Second.vs"), File.ReadAllText(Path.Combine(missionScripts, "Mission01_Start.vs")).Replace("Mission01_Start", "Second"));
+                // Second calls a game function that no longer exists.
+                File.WriteAllText(Path.Combine(missionScripts, "Second.vs"), File.ReadAllText(Path.Combine(missionScripts, "Mission01_Start.vs")).Replace("Mission01_Start", "Second")
+                    .Replace("<Nodes />", "<Nodes><MyObjectBuilder_ScriptNode xsi:type=\"MyObjectBuilder_FunctionScriptNode\"><ID>500</ID><Type>Sandbox.Game.MyVisualScriptLogicProvider.RemovedFunction(System.String)</Type></MyObjectBuilder_ScriptNode></Nodes>"));
 
                 var editor = new TestEditor(creator);
                 OpenScenario(editor.StartPlugin(), Path.Combine(creator.ModsPath, "Opened", "Scenarios", "Opened", "Opened.scf"));
                 var tree = Tree(editor.Content<WindowScriptsExplorer>());
                 Assert.Equal(new[] { "Mission01_Start", "Second" }, tree.Nodes["ObjectiveScripts"].Nodes["Mission01"].Nodes.Select(node => node.Text).OrderBy(x => x));
                 Assert.Equal(new[] { "Mission01_SM" }, tree.Nodes["MissionStateMachines"].Nodes.Select(node => node.Text));
+                // Its editor opens without the broken node.
+                var second = (WindowScriptEditor)MyInteractionHandler.Instance.Focus("Second");
+                Assert.IsType<HostWindow>(second.Parent);
+                Assert.DoesNotContain(second.GraphControl.Nodes, node => node.Tag is MyScriptNodeFunctionInteraction);
+                Assert.Contains(editor.Lines, line => line.Contains("Node: 500 Has invalid signature"));
                 editor.Close();
             });
         }
@@ -224,6 +231,31 @@ namespace VRage.Tests.VisualScripting
                 Assert.Empty(call.InputParameterIDs);
                 Assert.Single(notify.Node.Connections);
                 Assert.True(script.IsDirty);
+
+                // Each switch option row keeps its own text and link, whatever order they are filled in.
+                var choice = (MyScriptNodeSwitchInteraction)Add(script, "addSwitchNode", 500, 600);
+                var count = Add(script, "addVariableNode", 100, 600);
+                var next = AddFunction(script, "ShowNotification", 900, 600);
+                Mouse.Connect(graph, count.GetItemFromParamName("Value").Output, choice.GetItemFromParamName("ValueInput").Input);
+                Mouse.Click(graph, choice.Node.Items.Last());
+                Mouse.Click(graph, choice.Node.Items.Last());
+                Edit(graph, (Graph.Items.NodeTextBoxItem)choice.GetItemFromParamName("1"), "2");
+                Edit(graph, (Graph.Items.NodeTextBoxItem)choice.GetItemFromParamName("0"), "1");
+                Mouse.Connect(graph, choice.GetItemFromParamName("0").Output, next.GetSequenceFlowItem().Input);
+                Assert.Equal(new[] { "1", "2" }, choice.ObjectBuilder.Options.Select(option => option.Option));
+                Assert.Equal(new[] { next.NodeID, -1 }, choice.ObjectBuilder.Options.Select(option => option.SequenceOutput));
+
+                // Unlinking two gate inputs ahead of a linked one, then linking the free slots, keeps every link saved.
+                var gate = (MyScriptNodeLogicGateInteraction)Add(script, "addAnd", 900, 1200);
+                var nots = Enumerable.Range(0, 3).Select(i => Add(script, "addNot", 500, 1200 + 200 * i)).ToList();
+                System.Func<Graph.NodeItem> lastSlot = () => gate.Node.Items.Reverse().ElementAt(1);
+                foreach (var not in nots)
+                    Mouse.Connect(graph, not.GetItemFromParamName("Output").Output, lastSlot().Input);
+                foreach (var slot in gate.Node.Items.Skip(1).Take(2).ToList())
+                    Mouse.Drag(graph, Mouse.Center(slot.Input), new System.Drawing.PointF(Mouse.Center(slot.Input).X + 600, Mouse.Center(slot.Input).Y));
+                Mouse.Connect(graph, nots[0].GetItemFromParamName("Output").Output, lastSlot().Input);
+                Mouse.Connect(graph, nots[1].GetItemFromParamName("Output").Output, lastSlot().Input);
+                Assert.Equal(new[] { nots[2].NodeID, nots[0].NodeID, nots[1].NodeID }, gate.ObjectBuilder.ValueInputs.Select(input => input.NodeID));
                 editor.Close();
             });
         }

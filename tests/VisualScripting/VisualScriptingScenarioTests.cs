@@ -18,7 +18,7 @@ using static VRage.Tests.VisualScripting.VisualScriptingTests;
 
 namespace VRage.Tests.VisualScripting
 {
-    public class VisualScriptingPart2Tests
+    public class VisualScriptingScenarioTests
     {
         [Fact]
         public void StateMachineIsEditedSavedAndReopened()

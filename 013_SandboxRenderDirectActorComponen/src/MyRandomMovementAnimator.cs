@@ -307,9 +307,9 @@ namespace Sandbox.RenderDirect.ActorComponents
             if (Math.Abs(res) > 3.141593f)
             {
                 if(res > 0f)
-                    res -= 6.2831855f;
+                    res -= MathHelper.TwoPi;
                 else
-                    res += 6.2831855f;
+                    res += MathHelper.TwoPi;
             }
     
             return res;

@@ -491,9 +491,9 @@ namespace Sandbox.RenderDirect.ActorComponents
         // Near ±π the current angle is unwrapped by a full turn toward the direction of travel, so
         // the distance does not jump across the seam.
         if (current > 3.141593f - angle && this.m_defaultRotationDirection)
-          current -= 6.2831855f;
+          current -= MathHelper.TwoPi;
         else if (current < -3.141593f + angle && !this.m_defaultRotationDirection)
-          current += 6.2831855f;
+          current += MathHelper.TwoPi;
         // If max is not above min, the range wraps through π. For example, min 3 and max -3 give a
         // range of about 0.283.
         float range = max > min ? max - min : 3.141593f - min + (3.141593f + max);
@@ -502,8 +502,8 @@ namespace Sandbox.RenderDirect.ActorComponents
         float target = min + range * this.m_desiredState;
         if (this.m_reveseRotationDirection_DefaultValue)
           target = min - range * this.m_desiredState;
-        if (target > 6.2831855f)
-          target -= 6.2831855f;
+        if (target > MathHelper.TwoPi)
+          target -= MathHelper.TwoPi;
         this.NormalizeRadiansValue(ref target);
         bool increasing = !forwardDirection;
         if (!this.m_defaultRotationDirection)
@@ -514,8 +514,8 @@ namespace Sandbox.RenderDirect.ActorComponents
         else
           distance = target < current ? current - target : 3.141593f - target + (3.141593f + current);
         // The IsInfinity check stops the loop from running forever.
-        while (distance >= 6.2831855f && !float.IsInfinity(distance))
-          distance -= 6.2831855f;
+        while (distance >= MathHelper.TwoPi && !float.IsInfinity(distance))
+          distance -= MathHelper.TwoPi;
         this.m_lastPosition = current;
         // When more than half a turn is left, the direction is flipped and nothing moves this
         // frame. The shorter way is then taken next frame.

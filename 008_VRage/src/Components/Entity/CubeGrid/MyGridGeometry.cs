@@ -64,7 +64,7 @@ namespace VRage.Components.Entity.CubeGrid
             var dir = localEnd - localStart;
             var gridStart = localStart / m_size;
             // A segment of near-zero length yields at most the cell containing the start point.
-            if (MathHelper.IsZero(dir, 1E-5f))
+            if (MathHelper.IsZero(dir, MathHelper.EPSILON))
             {
                 if (IsPointInside(gridStart, m_min, m_max))
                     yield return GetGridPoint(ref gridStart, m_min, m_max);
@@ -225,7 +225,7 @@ namespace VRage.Components.Entity.CubeGrid
         /// </summary>
         private bool IntersectionT(double n, double d, ref double tE, ref double tL)
         {
-            if (MathHelper.IsZero(d, 1E-5f))
+            if (MathHelper.IsZero(d, MathHelper.EPSILON))
                 // line segment is parallel to the given plane
                 return n <= 0;
             double t = n / d;
@@ -255,7 +255,7 @@ namespace VRage.Components.Entity.CubeGrid
         private bool ClipLine(ref Vector3D start, ref Vector3D end, Vector3I min, Vector3I max)
         {
             Vector3D dir = end - start;
-            if (MathHelper.IsZero(dir, 1E-5f))
+            if (MathHelper.IsZero(dir, MathHelper.EPSILON))
             {
                 return IsPointInside(start, min, max);
             }

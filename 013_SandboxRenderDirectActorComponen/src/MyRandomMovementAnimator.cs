@@ -290,9 +290,9 @@ namespace Sandbox.RenderDirect.ActorComponents
         /// </summary>
         private float GetRemainingRotation(float target, float current, bool direction = true)
         {
-            if(!((float)target).IsValid())
+            if(!target.IsValid())
                 target = 0f;
-            if(!((float)current).IsValid())
+            if(!current.IsValid())
                 current = 0f;
             float res = 0f;
             if (direction == true)
@@ -330,7 +330,7 @@ namespace Sandbox.RenderDirect.ActorComponents
             // The slowdown grows as m_currentSlowdownMaxAmount decays toward 0. With amount 0.4
             // and factor 0.98 it is 0 on the first frame after a retarget and about 0.008 one
             // frame later.
-            m_currentSlowdown = (float)(m_slowdownAmount - m_currentSlowdownMaxAmount);
+            m_currentSlowdown = m_slowdownAmount - m_currentSlowdownMaxAmount;
 
             var localDistance = m_localPosition.Translation;
             var localPosition = m_box.Value.Contains(localDistance);

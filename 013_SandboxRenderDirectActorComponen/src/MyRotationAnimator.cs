@@ -211,7 +211,7 @@ namespace Sandbox.RenderDirect.ActorComponents
         bool? nullable1;
         // A NaN desired state never equals itself, so sending NaN again still lands here and
         // re-enables per-frame updates.
-        if ((double) this.m_desiredState != (double) rotationAnimatorInitData.DesiredState)
+        if (this.m_desiredState != rotationAnimatorInitData.DesiredState)
         {
           this.NeedsPerFrameActorUpdate = true;
           this.NeedsPerFrameUpdate = true;
@@ -219,7 +219,7 @@ namespace Sandbox.RenderDirect.ActorComponents
           this.m_desiredPositionReached = false;
         }
         // A NaN speed means keep the current speed.
-        if ((double) this.CurrentSpeed != (double) rotationAnimatorInitData.Speed && !float.IsNaN(rotationAnimatorInitData.Speed))
+        if (this.CurrentSpeed != rotationAnimatorInitData.Speed && !float.IsNaN(rotationAnimatorInitData.Speed))
         {
           this.CurrentSpeed = rotationAnimatorInitData.Speed;
           this.m_desiredPositionReached = false;
@@ -260,7 +260,7 @@ namespace Sandbox.RenderDirect.ActorComponents
         }
         else
           this.m_rotationDynamicDirectionOverrideDirection = new bool?();
-        if (!float.IsNaN(rotationAnimatorInitData.MinTransformAdjust) && (double) this.m_minTransformAdjust != (double) rotationAnimatorInitData.MinTransformAdjust)
+        if (!float.IsNaN(rotationAnimatorInitData.MinTransformAdjust) && this.m_minTransformAdjust != rotationAnimatorInitData.MinTransformAdjust)
         {
           this.m_minTransformAdjust = rotationAnimatorInitData.MinTransformAdjust;
           // The max cache is cleared too, although only the min angle changed.
@@ -275,7 +275,7 @@ namespace Sandbox.RenderDirect.ActorComponents
           this.m_maxTransform = new Matrix?();
           this.m_desiredPositionReached = false;
         }
-        if (!float.IsNaN(rotationAnimatorInitData.MaxTransformAdjust) && (double) this.m_maxTransformAdjust != (double) rotationAnimatorInitData.MaxTransformAdjust)
+        if (!float.IsNaN(rotationAnimatorInitData.MaxTransformAdjust) && this.m_maxTransformAdjust != rotationAnimatorInitData.MaxTransformAdjust)
         {
           this.m_orientationBasedDirectionRevert = false;
           this.m_maxTransformAdjust = rotationAnimatorInitData.MaxTransformAdjust;
@@ -483,11 +483,11 @@ namespace Sandbox.RenderDirect.ActorComponents
         float radiansCurrent;
         this.GetRotationStatus(out radiansMin, out radiansMax, out radiansCurrent);
         // Rounding to 3 decimals keeps small Euler noise from moving the limits frame to frame.
-        float min = (float) Math.Round((double) radiansMin, 3);
-        float max = (float) Math.Round((double) radiansMax, 3);
+        float min = (float) Math.Round(radiansMin, 3);
+        float max = (float) Math.Round(radiansMax, 3);
         if (this.m_orientationBasedDirectionRevert)
           max += 3.141593f;
-        float current = (float) Math.Round((double) radiansCurrent, 3);
+        float current = (float) Math.Round(radiansCurrent, 3);
         // Near ±π the current angle is unwrapped by a full turn toward the direction of travel, so
         // the distance does not jump across the seam.
         if (current > 3.141593f - angle && this.m_defaultRotationDirection)
@@ -584,7 +584,7 @@ namespace Sandbox.RenderDirect.ActorComponents
       if (rotationReached)
         this.Owner.RotationReached();
       // Reports a change only when the part actually moved.
-      if ((double) angle == 0.0)
+      if (angle == 0.0)
         return;
       this.Owner.RotationChanged();
     }

@@ -38,9 +38,9 @@ namespace Sandbox.RenderDirect.ActorComponents
         this.m_targetSpeed = (float) floatData;
         // Stays active until both speeds are zero, so a spinning part can still slow down after
         // being sent a zero target.
-        this.NeedsPerFrameUpdate = (double) this.m_targetSpeed != 0.0 || (double) this.m_currentSpeed != 0.0;
+        this.NeedsPerFrameUpdate = this.m_targetSpeed != 0.0 || this.m_currentSpeed != 0.0;
         float num = this.m_targetSpeed - this.m_currentSpeed;
-        this.m_speedIncrement = (double) num == 0.0 ? 0.0f : ((double) num > 0.0 ? this.m_spinUpSpeed : this.m_spinDownSpeed);
+        this.m_speedIncrement = num == 0.0 ? 0.0f : (num > 0.0 ? this.m_spinUpSpeed : this.m_spinDownSpeed);
       }
       else
       {
@@ -54,7 +54,7 @@ namespace Sandbox.RenderDirect.ActorComponents
 
     public override void OnUpdateBeforeDraw()
     {
-      if ((double) this.m_speedIncrement == 0.0)
+      if (this.m_speedIncrement == 0.0)
         return;
       this.UpdateSpeed(this.FrameTime);
     }
@@ -65,7 +65,7 @@ namespace Sandbox.RenderDirect.ActorComponents
       float difference = Math.Abs(this.m_currentSpeed - this.m_targetSpeed);
       // Adds a whole step while the gap is larger than one step. Otherwise it lands exactly on the
       // target instead of overshooting.
-      if ((double) difference > (double) Math.Abs(increment))
+      if (difference > Math.Abs(increment))
       {
         this.m_currentSpeed += increment;
       }
@@ -77,7 +77,7 @@ namespace Sandbox.RenderDirect.ActorComponents
           return;
         this.m_speedIncrement = 0.0f;
         this.m_currentSpeed = this.m_targetSpeed;
-        if ((double) this.m_currentSpeed != 0.0)
+        if (this.m_currentSpeed != 0.0)
           return;
         this.NeedsPerFrameUpdate = false;
       }

@@ -149,7 +149,7 @@ namespace VRage.Definitions
             Vector3 vector2 = new Vector3(max.X, max.Y, max.Z);
             float num = (physicalMaterial != null) ? physicalMaterial.Density : 1f;
             // Example: a 2 x 1 x 0.5 box with density 3 has mass 3.
-            float num2 = (((vector2.X - vector.X) * (vector2.Y - vector.Y)) * (vector2.Z - vector.Z)) * ((float) num);
+            float num2 = (((vector2.X - vector.X) * (vector2.Y - vector.Y)) * (vector2.Z - vector.Z)) * num;
             // Takes half-extents. The box is then moved to the bounding box centre, so the centre
             // of mass lands there.
             Havok.HkMassProperties boxMassProperties = Havok.HkInertiaTensorComputer.ComputeBoxVolumeMassProperties(0.5f * (vector2 - vector), num2);

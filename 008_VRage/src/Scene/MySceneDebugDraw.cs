@@ -151,7 +151,7 @@ namespace VRage.Scene
             int groupTypeIndex = 0;
             foreach (var type in m_groupTypes)
             {
-                Color color = ((Vector3)new Vector3(groupTypeIndex / (float)m_groupTypes.Count, 1f, 1f)).HSVtoColor();
+                Color color = new Vector3(groupTypeIndex / (float)m_groupTypes.Count, 1f, 1f).HSVtoColor();
                 DebugDrawGroups(type, color);
                 groupTypeIndex++;
             }

@@ -33,8 +33,7 @@ namespace VRage.Definitions
         /// </summary>
         public MyDefinitionLoader(in NamedLogger parent)
         {
-            NamedLogger lp = parent;
-            m_logContext = new ContextualLogger(lp.Target);
+            m_logContext = new ContextualLogger(parent.Target);
             m_logger = new NamedLogger(in parent, "", m_logContext);
         }
 

@@ -108,32 +108,28 @@ namespace VRage.Scene
 		bool IMyObjectIdentifier.TryGetObject(object container, out object instance)
 		{
 			MyEntityComponent instance2;
-			object obj = container;
 			MyScene scene;
 			MyEntity entity;
 			MyEntityComponentContainer container2;
-			if ((scene = obj as MyScene) != null)
+			if ((scene = container as MyScene) != null)
 			{
-				MyScene scene2 = scene;
-				if (TryGetObject(scene2, out instance2))
+				if (TryGetObject(scene, out instance2))
 				{
 					instance = instance2;
 					return true;
 				}
 			}
-			else if ((entity = obj as MyEntity) != null)
+			else if ((entity = container as MyEntity) != null)
 			{
-				MyEntity entity2 = entity;
-				if (TryGetObject(entity2, out instance2))
+				if (TryGetObject(entity, out instance2))
 				{
 					instance = instance2;
 					return true;
 				}
 			}
-			else if ((container2 = obj as MyEntityComponentContainer) != null)
+			else if ((container2 = container as MyEntityComponentContainer) != null)
 			{
-				MyEntityComponentContainer container3 = container2;
-				if (TryGetObject(container3, out instance2))
+				if (TryGetObject(container2, out instance2))
 				{
 					instance = instance2;
 					return true;
@@ -161,10 +157,9 @@ namespace VRage.Scene
 			{
 				return false;
 			}
-			object obj2 = obj;
-			if (obj2 is EntityComponentId)
+			if (obj is EntityComponentId)
 			{
-				EntityComponentId other = (EntityComponentId) obj2;
+				EntityComponentId other = (EntityComponentId) obj;
 				return Equals(other);
 			}
 			return false;

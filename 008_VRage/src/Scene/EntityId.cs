@@ -90,10 +90,9 @@ namespace VRage.Scene
 			{
 				return false;
 			}
-			object obj2 = obj;
-			if (obj2 is EntityId)
+			if (obj is EntityId)
 			{
-				EntityId other = (EntityId) obj2;
+				EntityId other = (EntityId) obj;
 				return Equals(other);
 			}
 			return false;

@@ -145,12 +145,11 @@ namespace VRage.Scene
 
         public static void SerializeMultiLinkData<TLink, TSerializedLink>(MyGroupMultiLink<TLink> group, MyObjectBuilder_GroupMultiLink<TSerializedLink> groupData, Func<TLink, TSerializedLink> convert)
         {
-            var groupDataCasted = groupData;
             // EdgeData is rebuilt in the order of Edges so the two lists stay parallel by index.
-            groupDataCasted.EdgeData = new List<TSerializedLink[]>(groupDataCasted.Edges.Count);
-            for (var i = 0; i < groupDataCasted.Edges.Count; i++)
+            groupData.EdgeData = new List<TSerializedLink[]>(groupData.Edges.Count);
+            for (var i = 0; i < groupData.Edges.Count; i++)
             {
-                var edge = groupDataCasted.Edges[i];
+                var edge = groupData.Edges[i];
                 // An edge with a missing entity adds an empty EdgeData entry, so the later
                 // entries keep the same index as Edges.
                 if (group.Scene.TryGetEntity((EntityId)edge.Left, out VRage.Game.Entity.MyEntity left) && group.Scene.TryGetEntity((EntityId)edge.Right, out VRage.Game.Entity.MyEntity right))
@@ -172,11 +171,11 @@ namespace VRage.Scene
                     {
                         serializedLinks = links.Select(convert).ToArray();
                     }
-                    groupDataCasted.EdgeData.Add(serializedLinks);
+                    groupData.EdgeData.Add(serializedLinks);
                 }
                 else
                 {
-                    groupDataCasted.EdgeData.Add(Array.Empty<TSerializedLink>());
+                    groupData.EdgeData.Add(Array.Empty<TSerializedLink>());
                 }
             }
         }

@@ -188,16 +188,16 @@ namespace VisualScriptingPlugin
 
         private void miAddLevelScripts_Click(object sender, EventArgs e)
         {
-            WindowScriptCreator malb = new WindowScriptCreator();
-            malb.FileType = ScenarioFileType.LevelScript;
-            if (malb.ShowDialog() == DialogResult.OK)
+            WindowScriptCreator scriptCreator = new WindowScriptCreator();
+            scriptCreator.FileType = ScenarioFileType.LevelScript;
+            if (scriptCreator.ShowDialog() == DialogResult.OK)
             {
-                if (!MyInteractionHandler.Instance.CreateScript(malb.ScriptName, MyInteractionHandler.ScriptType.Mission))
+                if (!MyInteractionHandler.Instance.CreateScript(scriptCreator.ScriptName, MyInteractionHandler.ScriptType.Mission))
                 {
                     MessageBox.Show("Item with the same name already exists.");
                     return;
                 }
-                AddMissionScript(malb.ScriptName);
+                AddMissionScript(scriptCreator.ScriptName);
             }
         }
 

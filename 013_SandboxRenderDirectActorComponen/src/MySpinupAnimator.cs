@@ -39,8 +39,8 @@ namespace Sandbox.RenderDirect.ActorComponents
         // Stays active until both speeds are zero, so a spinning part can still slow down after
         // being sent a zero target.
         this.NeedsPerFrameUpdate = this.m_targetSpeed != 0.0 || this.m_currentSpeed != 0.0;
-        float num = this.m_targetSpeed - this.m_currentSpeed;
-        this.m_speedIncrement = num == 0.0 ? 0.0f : (num > 0.0 ? this.m_spinUpSpeed : this.m_spinDownSpeed);
+        float speedDifference = this.m_targetSpeed - this.m_currentSpeed;
+        this.m_speedIncrement = speedDifference == 0.0 ? 0.0f : (speedDifference > 0.0 ? this.m_spinUpSpeed : this.m_spinDownSpeed);
       }
       else
       {

@@ -25,16 +25,16 @@ namespace AnimationControllerPlugin.DataInteraction
                 IWindowsFormsEditorService edSvc = (System.Windows.Forms.Design.IWindowsFormsEditorService)provider.GetService(typeof(System.Windows.Forms.Design.IWindowsFormsEditorService));
                 if (edSvc != null)
                 {
-                    String cool = (string)value;
+                    String variableName = (string)value;
                     WindowVariableList windowVariableList = new WindowVariableList();
-                    windowVariableList.InitList(cool);
+                    windowVariableList.InitList(variableName);
                     // Any result other than OK keeps the incoming value, so cancelling never
                     // clears the property.
                     if (edSvc.ShowDialog(windowVariableList) == System.Windows.Forms.DialogResult.OK)
                     {
-                        cool = windowVariableList.SelectedVariable;
+                        variableName = windowVariableList.SelectedVariable;
                     }
-                    return cool;
+                    return variableName;
                 }
                 // Without a forms editor service there is no way to show the dialog, so the base
                 // editor handles the value.

@@ -78,10 +78,10 @@ namespace TestingTool.Forms {
 			}
 
 			// do czarnobiałych
-			int prog = (int)(min + (max - min) * 0.5);
+			int threshold = (int)(min + (max - min) * 0.5);
 			for (int iCols = 0; iCols < image.Width; iCols++) {
 				for (int iRows = 0; iRows < image.Height; iRows++) {
-					cols[iCols, iRows] = (cols[iCols, iRows].R) > prog ? Utils.MyWhite : Utils.MyBlack;
+					cols[iCols, iRows] = (cols[iCols, iRows].R) > threshold ? Utils.MyWhite : Utils.MyBlack;
 				}
 			}
 

@@ -296,15 +296,15 @@ namespace TexturePacking.Entities
 
         public bool ValidateSettings()
         {
-            var czyValid = true;
+            var isValid = true;
             // With more than one batch, every stream needs a suffix so that input files can be
             // matched to it.
             if (BatchCount > 1)
             {
-                czyValid = Textures.All(t => t.Streams.All(s => !string.IsNullOrEmpty(s.Suffix)));
+                isValid = Textures.All(t => t.Streams.All(s => !string.IsNullOrEmpty(s.Suffix)));
             }
 
-            return (czyValid &&
+            return (isValid &&
                     !string.IsNullOrEmpty(ResizeInterpolation) && 
                     ((Interpolations.ContainsKey(ResizeInterpolation)) && 
                     (Textures.Count > 0)) && 

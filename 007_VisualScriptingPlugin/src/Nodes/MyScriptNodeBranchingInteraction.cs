@@ -120,11 +120,11 @@ namespace VisualScriptingPlugin.Nodes
         {
             if (ObjectBuilder.SequenceTrueOutputID != -1)
             {
-                var locbi = MyInteractionHandler.Instance.TryGetInteractionByID(ObjectBuilder.SequenceTrueOutputID);
-                if (locbi != null)
+                var trueTarget = MyInteractionHandler.Instance.TryGetInteractionByID(ObjectBuilder.SequenceTrueOutputID);
+                if (trueTarget != null)
                 {
-                    locbi.GetSequenceFlowItem();
-                    Container.Connect(m_trueSequenceOutputLabel, locbi.GetSequenceFlowItem());
+                    trueTarget.GetSequenceFlowItem();
+                    Container.Connect(m_trueSequenceOutputLabel, trueTarget.GetSequenceFlowItem());
 
                 }
                 else
@@ -138,11 +138,11 @@ namespace VisualScriptingPlugin.Nodes
 
             if (ObjectBuilder.SequnceFalseOutputID != -1)
             {
-                var locbi = MyInteractionHandler.Instance.TryGetInteractionByID(ObjectBuilder.SequnceFalseOutputID);
-                if (locbi != null)
+                var falseTarget = MyInteractionHandler.Instance.TryGetInteractionByID(ObjectBuilder.SequnceFalseOutputID);
+                if (falseTarget != null)
                 {
-                    locbi.GetSequenceFlowItem();
-                    Container.Connect(m_falseSequenceOutputLabel, locbi.GetSequenceFlowItem());
+                    falseTarget.GetSequenceFlowItem();
+                    Container.Connect(m_falseSequenceOutputLabel, falseTarget.GetSequenceFlowItem());
 
                 }
                 else

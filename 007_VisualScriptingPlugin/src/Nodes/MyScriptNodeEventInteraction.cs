@@ -83,18 +83,18 @@ namespace VisualScriptingPlugin.Nodes
         {
             // Parameters are read from the delegate type's Invoke signature, so their order fixes
             // the output order.
-            foreach (ParameterInfo t2 in m_fieldInfo.FieldType.GetMethod("Invoke").GetParameters())
+            foreach (ParameterInfo parameter in m_fieldInfo.FieldType.GetMethod("Invoke").GetParameters())
             {
-                Type type = t2.ParameterType;
-                NodeLabelItem col = new NodeLabelItem(type.Name + " " + t2.Name, false, true);
+                Type type = parameter.ParameterType;
+                NodeLabelItem col = new NodeLabelItem(type.Name + " " + parameter.Name, false, true);
                 m_outputVariableTypes.Add(type);
                 m_outputVariables.Add(col);
                 Node.AddItem(col);
                 // Builder entries are only added for names not already saved, so reopening a saved
                 // node keeps its stored connection lists.
-                if (!ObjectBuilder.OutputNames.Contains(t2.Name))
+                if (!ObjectBuilder.OutputNames.Contains(parameter.Name))
                 {
-                    ObjectBuilder.OutputNames.Add(t2.Name);
+                    ObjectBuilder.OutputNames.Add(parameter.Name);
                     ObjectBuilder.OutputIDs.Add(VisualScriptingTools.DefaultIdentifierList());
                     ObjectBuilder.OuputTypes.Add(MyVisualScriptingProxy.Signature(type));
                 }

@@ -225,14 +225,14 @@ namespace VisualScriptingPlugin.Nodes
         {
             foreach (var inputItem in from)
             {
-                var megazord = new MyInputParameterSerializationData()
+                var inputData = new MyInputParameterSerializationData()
                 {
                     Name = inputItem.Name,
                     Type = inputItem.Type,
                     Input = Copy(inputItem.Input, idChangeMap)
                 };
 
-                to.Add(megazord);
+                to.Add(inputData);
             }
         }
 
@@ -240,7 +240,7 @@ namespace VisualScriptingPlugin.Nodes
         {
             foreach (var outputItem in from)
             {
-                var megazord = new MyOutputParameterSerializationData()
+                var outputData = new MyOutputParameterSerializationData()
                 {
                     Type = outputItem.Type,
                     Name = outputItem.Name
@@ -248,9 +248,9 @@ namespace VisualScriptingPlugin.Nodes
 
                 // Assumes the new serialization data already holds an Outputs list with an Ids
                 // list to append to.
-                Copy(outputItem.Outputs.Ids, megazord.Outputs.Ids, idChangeMap);
+                Copy(outputItem.Outputs.Ids, outputData.Outputs.Ids, idChangeMap);
 
-                to.Add(megazord);
+                to.Add(outputData);
             }
         }
         #endregion

@@ -92,14 +92,14 @@ namespace VRage.Definitions
             // element is multiplied by 5.
             if ((userDefinedMass > 0f) && (shapeMassProperties.Mass > 0f))
             {
-                float num = userDefinedMass / shapeMassProperties.Mass;
+                float massScale = userDefinedMass / shapeMassProperties.Mass;
                 shapeMassProperties.Mass = userDefinedMass;
                 // Indices 0 to 2 cover the 3x3 rotational part of the tensor.
                 for (int i = 0; i <= 2; i++)
                 {
                     for (int j = 0; j <= 2; j++)
                     {
-                        shapeMassProperties.InertiaTensor[i, j] = shapeMassProperties.InertiaTensor[i, j] * num;
+                        shapeMassProperties.InertiaTensor[i, j] = shapeMassProperties.InertiaTensor[i, j] * massScale;
                     }
                 }
             }
@@ -145,17 +145,17 @@ namespace VRage.Definitions
             Vector4 min = default(Vector4);
             Vector4 max = default(Vector4);
             shape.GetLocalAABB(0f, ref min, ref max);
-            Vector3 vector = new Vector3(min.X, min.Y, min.Z);
-            Vector3 vector2 = new Vector3(max.X, max.Y, max.Z);
-            float num = (physicalMaterial != null) ? physicalMaterial.Density : 1f;
+            Vector3 boxMin = new Vector3(min.X, min.Y, min.Z);
+            Vector3 boxMax = new Vector3(max.X, max.Y, max.Z);
+            float density = (physicalMaterial != null) ? physicalMaterial.Density : 1f;
             // Example: a 2 x 1 x 0.5 box with density 3 has mass 3.
-            float num2 = (((vector2.X - vector.X) * (vector2.Y - vector.Y)) * (vector2.Z - vector.Z)) * num;
+            float mass = (((boxMax.X - boxMin.X) * (boxMax.Y - boxMin.Y)) * (boxMax.Z - boxMin.Z)) * density;
             // Takes half-extents. The box is then moved to the bounding box centre, so the centre
             // of mass lands there.
-            Havok.HkMassProperties boxMassProperties = Havok.HkInertiaTensorComputer.ComputeBoxVolumeMassProperties(0.5f * (vector2 - vector), num2);
+            Havok.HkMassProperties boxMassProperties = Havok.HkInertiaTensorComputer.ComputeBoxVolumeMassProperties(0.5f * (boxMax - boxMin), mass);
             return Havok.HkInertiaTensorComputer.CombineMassProperties(new List<Havok.HkMassElement> { new Havok.HkMassElement { 
                 Properties = boxMassProperties,
-                Tranform = Matrix.CreateTranslation(0.5f * (vector + vector2))
+                Tranform = Matrix.CreateTranslation(0.5f * (boxMin + boxMax))
             } });
         }
 
@@ -187,9 +187,9 @@ namespace VRage.Definitions
                 }
                 if (this.AdditionalModels != null)
                 {
-                    foreach (string iteratorVariable1 in this.AdditionalModels)
+                    foreach (string additionalModel in this.AdditionalModels)
                     {
-                        yield return iteratorVariable1;
+                        yield return additionalModel;
                     }
                 }
             }

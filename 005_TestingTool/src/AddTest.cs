@@ -461,7 +461,7 @@ namespace TestingTool
             }
         }
 
-        private void cancelButton_Click_1(object sender, EventArgs e)
+        private void cancelButton_Click(object sender, EventArgs e)
         {
             Close();
         }

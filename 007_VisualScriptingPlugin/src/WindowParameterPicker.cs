@@ -46,14 +46,14 @@ namespace VisualScriptingPlugin
             comboBox1.SelectedIndex = 0;
         }
 
-        private void textBox1_TextChanged(object sender, EventArgs e)
+        private void txtVariableName_TextChanged(object sender, EventArgs e)
         {
             // Keeps only letters and underscores, so "my var2" becomes "myvar". The reassignment
             // raises this handler again, but nothing more is removed.
             txtVariableName.Text = new string(txtVariableName.Text.Where(c => char.IsLetter(c) || c == '_').ToArray());
         }
 
-        private void textBox1_KeyDown(object sender, KeyEventArgs e)
+        private void input_KeyDown(object sender, KeyEventArgs e)
         {
             // Enter hides the form instead of closing it and sets no DialogResult. The dropdown
             // shares this handler.
@@ -102,8 +102,8 @@ namespace VisualScriptingPlugin
             txtVariableName.Name = "txtVariableName";
             txtVariableName.Size = new Size(134, 20);
             txtVariableName.TabIndex = 0;
-            txtVariableName.TextChanged += new EventHandler(textBox1_TextChanged);
-            txtVariableName.KeyDown += new KeyEventHandler(textBox1_KeyDown);
+            txtVariableName.TextChanged += new EventHandler(txtVariableName_TextChanged);
+            txtVariableName.KeyDown += new KeyEventHandler(input_KeyDown);
             // comboBox1
             comboBox1.Anchor = AnchorStyles.Left | AnchorStyles.Right;
             comboBox1.DropDownStyle = RadDropDownStyle.DropDownList;
@@ -111,7 +111,7 @@ namespace VisualScriptingPlugin
             comboBox1.Name = "comboBox1";
             comboBox1.Size = new Size(134, 20);
             comboBox1.TabIndex = 1;
-            comboBox1.KeyDown += new KeyEventHandler(textBox1_KeyDown);
+            comboBox1.KeyDown += new KeyEventHandler(input_KeyDown);
             // WindowParameterPicker
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;

@@ -176,7 +176,7 @@ namespace VRage.RemoteClient.Core
             tabRemoteClient.TabPages.Remove(tpLog);
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void btnConnect_Click(object sender, EventArgs e)
         {
             Connect();
         }

@@ -44,15 +44,13 @@ namespace VRage.Scripting.MemorySafeTypes
 
         public override void AddRange(ICollection collection)
         {
-            // Charging the difference in Count after the call means only elements that were
-            // actually added are counted; an empty collection reports zero.
-            int oldCount = Count;
-            base.InsertRange(Count, collection);
-            IlInjector.AddMemoryUsage(IntPtr.Size * (Count - oldCount)); // Reference size per added element
+            InsertRange(Count, collection);
         }
 
         public override void InsertRange(int index, ICollection c)
         {
+            // Charging the difference in Count after the call means only elements that were
+            // actually added are counted; an empty collection reports zero.
             int oldCount = Count;
             base.InsertRange(index, c);
             IlInjector.AddMemoryUsage(IntPtr.Size * (Count - oldCount)); // Reference size per added element

@@ -51,9 +51,7 @@ namespace VRage.Scripting.MemorySafeTypes
 		/// </summary>
 		public new void AddRange(IEnumerable<T> collection)
 		{
-			int oldCount = Count;
-			base.AddRange(collection);
-			IlInjector.AddMemoryUsage((long)m_elementSize * (Count - oldCount));
+			InsertRange(Count, collection);
 		}
 
 		public new void InsertRange(int index, IEnumerable<T> collection)

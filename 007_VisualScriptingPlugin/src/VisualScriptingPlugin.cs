@@ -883,17 +883,16 @@ namespace VisualScriptingPlugin
             openFileDialog.DefaultExt = "*.scf";
             openFileDialog.Filter = "Scenario file (*.scf)|*.scf";
 
-            if (openFileDialog.ShowDialog() == DialogResult.OK)
+            // CloseAll runs before opening the new file. Choosing Cancel in its prompt keeps the
+            // current scenario, and the new one is not opened.
+            if (openFileDialog.ShowDialog() == DialogResult.OK && CloseAll())
             {
-                // CloseAll runs before opening the new file. Choosing Cancel in its prompt returns
-                // from CloseAll only, so the new scenario still opens.
-                CloseAll();
                 OpenScenario(openFileDialog.FileName);
             }
 
         }
 
-        private void CloseAll()
+        private bool CloseAll()
         {
             bool hasChanges = false;
             foreach (var window in m_mainDock.DockWindows)
@@ -930,7 +929,7 @@ namespace VisualScriptingPlugin
                 }
                 if (result == DialogResult.Cancel)
                 {
-                    return;
+                    return false;
                 }
 
                 // On No, every window is marked clean so that later close handling does not ask
@@ -971,6 +970,7 @@ namespace VisualScriptingPlugin
                 MyInteractionHandler.Instance.CurrentScenario = null;
                 MyInteractionHandler.Instance.CurrentScenarioFile = string.Empty;
             }
+            return true;
         }
 
         private void OpenScenario(string scenarioFile)
@@ -1045,11 +1045,10 @@ namespace VisualScriptingPlugin
         private void NewScenario()
         {
             WindowNewScenario windowNewScenario = new WindowNewScenario();
-            if (windowNewScenario.ShowDialog() != DialogResult.OK)
+            if (windowNewScenario.ShowDialog() != DialogResult.OK || !CloseAll())
             {
                 return;
             }
-            CloseAll();
             var scenarioName = windowNewScenario.ScenarioName;
             //Create mod directory structure.
             var directoryName = scenarioName;

@@ -82,9 +82,10 @@ namespace VRage.Tests.VisualScripting
                 NewScenario(creator, "Opened");
                 creator.Close(keepFiles: true);
                 string missionScripts = Path.Combine(creator.ModsPath, "Opened", "Scenarios", "Opened", "Scripts", "Mission01");
-                // Second calls a game function that no longer exists.
+                // Second calls a game function that no longer exists, and holds a cast node.
                 File.WriteAllText(Path.Combine(missionScripts, "Second.vs"), File.ReadAllText(Path.Combine(missionScripts, "Mission01_Start.vs")).Replace("Mission01_Start", "Second")
-                    .Replace("<Nodes />", "<Nodes><MyObjectBuilder_ScriptNode xsi:type=\"MyObjectBuilder_FunctionScriptNode\"><ID>500</ID><Type>Sandbox.Game.MyVisualScriptLogicProvider.RemovedFunction(System.String)</Type></MyObjectBuilder_ScriptNode></Nodes>"));
+                    .Replace("<Nodes />", "<Nodes><MyObjectBuilder_ScriptNode xsi:type=\"MyObjectBuilder_FunctionScriptNode\"><ID>500</ID><Type>Sandbox.Game.MyVisualScriptLogicProvider.RemovedFunction(System.String)</Type></MyObjectBuilder_ScriptNode>"
+                    + "<MyObjectBuilder_ScriptNode xsi:type=\"MyObjectBuilder_CastScriptNode\"><ID>501</ID></MyObjectBuilder_ScriptNode></Nodes>"));
 
                 var editor = new TestEditor(creator);
                 OpenScenario(editor.StartPlugin(), Path.Combine(creator.ModsPath, "Opened", "Scenarios", "Opened", "Opened.scf"));
@@ -95,6 +96,7 @@ namespace VRage.Tests.VisualScripting
                 var second = (WindowScriptEditor)MyInteractionHandler.Instance.Focus("Second");
                 Assert.IsType<HostWindow>(second.Parent);
                 Assert.DoesNotContain(second.GraphControl.Nodes, node => node.Tag is MyScriptNodeFunctionInteraction);
+                Assert.Contains(second.GraphControl.Nodes, node => node.Tag is MyScriptNodeCastInteraction);
                 Assert.Contains(editor.Lines, line => line.Contains("Node: 500 Has invalid signature"));
                 editor.Close();
             });
@@ -452,6 +454,10 @@ namespace VRage.Tests.VisualScripting
 
                 MyInteractionHandler.Instance.Focus("Closed");
                 Add(MyInteractionHandler.Instance.ActiveScriptEditor, "addSequenceNode", 900, 0);
+                // Cancel in the prompt of Open keeps the scenario and its unsaved script.
+                Ui.ExpectFile(MyInteractionHandler.Instance.CurrentScenarioFile);
+                Ui.ExpectMessage(DialogResult.Cancel);
+                editor.Button("Open").PerformClick();
                 Ui.ExpectMessage(DialogResult.Yes);
                 editor.Button("Close").PerformClick();
                 Assert.Contains("MyObjectBuilder_SequenceScriptNode", File.ReadAllText(file));

@@ -44,6 +44,7 @@ namespace VisualScriptingPlugin.Nodes
 
 
             m_inputOutputLabelItem = new NodeTwoSideLabelItem("Instance", "Output", true, true);
+            m_typeDropDownItem = new NodeDropDownItem(null, -1, true, true);
 
             m_typeDropDownItem.SelectionChanged += TypeDropDownItemOnSelectionChanged;
 

@@ -273,6 +273,15 @@ namespace VRage.Tests.VisualScripting
                 Assert.True(MyObjectBuilderSerializer.DeserializeXML(Path.Combine(folder, "Messages-German.sbl"), out MyObjectBuilder_Localization german));
                 Assert.Equal((file.Id, false), (german.Id, german.Default));
                 Assert.Contains("<value>Hallo</value>", File.ReadAllText(Path.Combine(folder, "Messages.German.resx")));
+
+                // An exported quote comes back as it was.
+                file.Entries[1] = new MyObjectBuilder_Localization.KeyEntry { Key = "Bye", Value = "Say \"bye\"" };
+                importDialog.FileName = Path.Combine(editor.Root, "export.csv");
+                Ui.ExpectFile(importDialog.FileName);
+                Click(tool, "Export CSV");
+                Ui.ExpectFileDialog(importDialog);
+                Click(tool, "Import CSV");
+                Assert.Equal(new[] { "Hi", "Say \"bye\"" }, file.Entries.Select(entry => entry.Value));
                 editor.Close();
             });
         }

@@ -144,8 +144,8 @@ namespace VisualScriptingPlugin.Utils
 		}
 
 		/// <summary>
-		/// Removes the file from the path, id and context indexes only. The defaults, resource and
-		/// file-to-path maps keep it, and nothing is deleted on disk.
+		/// Removes the file from the path, id, context, defaults and file-to-path indexes. The
+		/// resource map keeps it, and nothing is deleted on disk.
 		/// </summary>
 		public void Delete(MyObjectBuilder_Localization locData)
 		{
@@ -167,6 +167,11 @@ namespace VisualScriptingPlugin.Utils
 			{
 				dataListByContext.Remove(locData);
 			}
+			if (locData.Default)
+			{
+				m_defaultFilesByIds.Remove(locData.Id);
+			}
+			m_pathsByFiles.Remove(locData);
 		}
 
 		/// <summary>
@@ -270,7 +275,7 @@ namespace VisualScriptingPlugin.Utils
 
 		/// <summary>
 		/// Layout: the magic line, a Language row, then for each default file a FileId row followed
-		/// by one "key","value" row per entry. Quotes inside values are not escaped here.
+		/// by one "key","value" row per entry. Quotes inside keys and values are doubled.
 		/// </summary>
 		public string ExportDefaultsCSV()
 		{
@@ -280,8 +285,8 @@ namespace VisualScriptingPlugin.Utils
 			foreach (var entry in m_defaultFilesByIds)
 			{
 				sb.Append("\"FileId\",").Append(entry.Value.Id).Append("\n");
-				entry.Value.Entries.ForEach((entry2) => sb.Append('"').Append(entry2.Key).Append('"').Append(',')
-					.Append('"').Append(entry2.Value).Append("\"\n"));
+				entry.Value.Entries.ForEach((entry2) => sb.Append('"').Append(entry2.Key.Replace("\"", "\"\"")).Append('"').Append(',')
+					.Append('"').Append(entry2.Value?.Replace("\"", "\"\"")).Append("\"\n"));
 			}
 			return sb.ToString();
 		}

@@ -154,8 +154,8 @@ namespace VisualScriptingPlugin.Nodes
             {
                 int value;
                 // An id missing from the map becomes -1, so a copied link to a node outside the
-                // copied set is dropped; idChangeMap must not be null here.
-                to.Add(idChangeMap.TryGetValue(i, out value) ? value : -1);
+                // copied set is dropped; with no map the original id is kept.
+                to.Add(idChangeMap == null ? i : idChangeMap.TryGetValue(i, out value) ? value : -1);
             }
         }
 

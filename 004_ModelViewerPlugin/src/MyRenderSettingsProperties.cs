@@ -110,8 +110,8 @@ namespace ModelViewerPlugin
         bool RenderThreadAsWorker { get; set; }
 
         /// <summary>
-        /// The settings value is kept and reused by Update. DisplayDepth and EnvMult are not read
-        /// here, so they start at their defaults.
+        /// The settings value is kept and reused by Update. DisplayDepth is not read here, so it
+        /// starts at its default.
         /// </summary>
         public MyRenderSettingsProperties(VRageRender.MyRenderSettings settings)
         {
@@ -129,6 +129,7 @@ namespace ModelViewerPlugin
             DisplayGbufferMetalness = settings.DisplayGbufferMetalness;
             DisplayGbufferAO = settings.DisplayGbufferAO;
             DisplayEmissive = settings.DisplayEmissive;
+            DisplayGbufferMaterialId = settings.DisplayGbufferMaterialId;
             DisplayEdgeMask = settings.DisplayEdgeMask;
             DisplayAmbientDiffuse = settings.DisplayAmbientDiffuse;
             DisplayAmbientSpecular = settings.DisplayAmbientSpecular;
@@ -147,6 +148,7 @@ namespace ModelViewerPlugin
             EnableParallelRendering = settings.RenderThreadCount > 1;
             ForceImmediateContext = settings.ForceImmediateContext;
             DisplayHdrDebug = settings.DisplayHistogram;
+            EnvMult = settings.EnvMult;
         }
 
         public void Update()
@@ -164,6 +166,7 @@ namespace ModelViewerPlugin
             m_renderSettings.DisplayGbufferMetalness = DisplayGbufferMetalness;
             m_renderSettings.DisplayGbufferAO = DisplayGbufferAO;
             m_renderSettings.DisplayEmissive = DisplayEmissive;
+            m_renderSettings.DisplayGbufferMaterialId = DisplayGbufferMaterialId;
             m_renderSettings.DisplayEdgeMask = DisplayEdgeMask;
             m_renderSettings.DisplayAmbientDiffuse = DisplayAmbientDiffuse;
             m_renderSettings.DisplayAmbientSpecular = DisplayAmbientSpecular;
@@ -182,6 +185,7 @@ namespace ModelViewerPlugin
             m_renderSettings.RenderThreadCount = EnableParallelRendering ? int.MaxValue : 1;
             m_renderSettings.ForceImmediateContext = ForceImmediateContext;
             m_renderSettings.DisplayHistogram = DisplayHdrDebug;
+            m_renderSettings.EnvMult = EnvMult;
             // The global settings must be assigned before the switch call, because the call reads
             // them back from MyRenderProxy.Settings.
             VRageRender.MyRenderProxy.Settings = m_renderSettings;

@@ -21,6 +21,7 @@ namespace VRageRender
         public bool DisplayGbufferMetalness;
         public bool DisplayGbufferAO;
         public bool DisplayEmissive;
+        public bool DisplayGbufferMaterialId;
         public bool DisplayEdgeMask;
         public bool DisplayAmbientDiffuse;
         public bool DisplayAmbientSpecular;
@@ -37,6 +38,7 @@ namespace VRageRender
         public int RenderThreadCount = 1;
         public bool ForceImmediateContext;
         public bool DisplayHistogram;
+        public float EnvMult = 1;
     }
 
     /// <summary>

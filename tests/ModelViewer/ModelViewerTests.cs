@@ -254,6 +254,11 @@ namespace VRage.Tests.ModelViewer
                 Edit(grid, "EnableShadows", false);
                 Edit(grid, "WindStrength", 2.5f);
                 Edit(grid, "DisplayShadowsWithDebug", true);
+                Assert.Equal(MyRenderProxy.Settings.EnvMult, Get(grid.SelectedObject, "EnvMult"));
+                Edit(grid, "EnvMult", 0.5f);
+                Edit(grid, "DisplayGbufferMaterialId", true);
+                Assert.Equal(0.5f, MyRenderProxy.Settings.EnvMult);
+                Assert.True(MyRenderProxy.Settings.DisplayGbufferMaterialId);
                 Assert.True(MyRenderProxy.Settings.DisplayShadowSplitsWithDebug);
                 Assert.True(MyRenderProxy.Settings.DisplayGbufferNormal);
                 Assert.False(MyRenderProxy.Settings.EnableShadows);

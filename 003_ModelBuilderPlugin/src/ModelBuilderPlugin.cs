@@ -29,6 +29,7 @@ namespace ModelBuilderPlugin
         ModelBuilderSettingsWindow m_modelBuilderSettingsWindow;
         
         ContentAnalyzer m_contentAnalyzer = new ContentAnalyzer();
+        bool m_settingsUnreadable;
 
         private LogWindow m_modelBuilderLogWindow;
 
@@ -82,7 +83,8 @@ namespace ModelBuilderPlugin
 
         /// <summary>
         /// Any read or parse failure is swallowed, and the defaults from the field initializer stay
-        /// in place. The null check covers a file that deserializes to null.
+        /// in place; the file is then left as it is. The null check covers a file that deserializes
+        /// to null.
         /// </summary>
         void DeserializeData()
         {
@@ -98,7 +100,7 @@ namespace ModelBuilderPlugin
             }
             catch
             {
-
+                m_settingsUnreadable = true;
             }
             if (m_modelBuilderSettings == null)
             {
@@ -107,11 +109,14 @@ namespace ModelBuilderPlugin
         }
 
         /// <summary>
-        /// Overwrites settings.xml on every call, and write failures are silently ignored. It is
-        /// called after each session change, so the file follows the UI state.
+        /// Overwrites settings.xml on every call, unless it could not be read, and write failures
+        /// are silently ignored. It is called after each session change, so the file follows the
+        /// UI state.
         /// </summary>
         void SerializeData()
         {
+            if (m_settingsUnreadable)
+                return;
             try
             {
                 using (TextWriter writer = new StreamWriter(DataSettingsPath))

@@ -60,6 +60,13 @@ namespace VRage.Tests.ModelBuilder
                 Assert.Equal("Ships", editor.Session.Name);
                 Assert.Equal(Path.Combine(folder, "Out"), editor.Session.OutputPath);
             }
+            // A settings file cut short is not overwritten with the defaults.
+            string settings = Path.Combine(folder, "Profile", "ModelBuilder", "settings.xml");
+            string cut = File.ReadAllText(settings).Substring(0, 100);
+            File.WriteAllText(settings, cut);
+            using (var editor = new MyTestEditor(folder))
+                Assert.Equal(new[] { "Default" }, editor.SessionNames);
+            Assert.Equal(cut, File.ReadAllText(settings));
         }
 
         [Fact]

@@ -249,6 +249,7 @@ namespace VRage.Scene
                 m_entitiesToLoad.Clear();
                 m_groupDependencies.Clear();
                 m_pendingGroups.Clear();
+                MySceneExtensions.ReturnStagingScene(ref m_scene);
                 lock (LoadWorkPool)
                 {
                     if (LoadWorkPool.Count < MaximumPoolSize)
@@ -256,7 +257,6 @@ namespace VRage.Scene
                         LoadWorkPool.Push(this);
                     }
                 }
-                MySceneExtensions.ReturnStagingScene(ref m_scene);
             }
 
             private readonly MyHashSetDictionary<EntityId, GroupId> m_groupDependencies = new MyHashSetDictionary<EntityId, GroupId>();

@@ -179,10 +179,10 @@ namespace VRage.Components.Entity.CubeGrid
                         if (modelPart.Model == null)
                             continue;
                         var partTransform = modelPart.Matrix * transform;
-                        // Part objects are reparented only when the render proxy reports them as
+                        // Part objects are reparented unless the render proxy reports them as
                         // DebugDraw. Either way modelIdx still advances, which keeps the index
                         // aligned with the parts.
-                        if (MyRenderProxy.GetObjectType(sourceRenderIds[modelIdx]) == MyRenderProxy.ObjectType.DebugDraw)
+                        if (MyRenderProxy.GetObjectType(sourceRenderIds[modelIdx]) != MyRenderProxy.ObjectType.DebugDraw)
                             MyRenderProxy.SetParentCullObject(sourceRenderIds[modelIdx], destination.m_renderObjectIDs[0], partTransform, false);
                         modelIdx++;
                     }
